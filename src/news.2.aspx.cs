@@ -112,9 +112,10 @@ if(uid!=""){
 			if(sid!=""){
 				cmd1.Parameters.AddWithValue("@sort", sid);
 			}
-			// A page past the end gives NULL, an empty string here, and the next SQL has "num<"
-			// with no value.
+			// A page past the end gives NULL, an empty string here, which becomes 0 so that the list
+			// comes out empty.
 			pageMinNum=cmd1.ExecuteScalar().ToString();
+			if(pageMinNum==""){pageMinNum="0";}
 			subsql= "select top "+cnNum.ToString()+" * from zenravel_commodity where uid=@uid"+sortRs+" and num<"+pageMinNum+" order by num desc";
 			}
 			
@@ -146,7 +147,7 @@ if(uid!=""){
 						if(titleNum!=0){
 							if(newpTitle.Length>titleNum){
 							newpTitle=tools.htmlToText(newpTitle);
-							newpTitle=newpTitle.Substring(0,titleNum);
+							newpTitle=newpTitle.Substring(0,Math.Min(titleNum,newpTitle.Length));
 							}
 						}
 					newcNewsListone=newcNewsListone.Replace(pTitle,newpTitle);

@@ -116,9 +116,10 @@ public partial class wap_news : System.Web.UI.Page
                             {
                                 cmd.Parameters.AddWithValue("@sort", s);
                             }
-                            // Past the last record, min() returns null and becomes "", which
-                            // leaves "num<" with no value in the SQL.
+                            // Past the last record, min() returns null and becomes "", then 0,
+                            // so num<0 finds no rows.
                             minid = cmd.ExecuteScalar().ToString();
+                            if (minid == "") { minid = "0"; }
                             str = "select top " + pagerecordcount.ToString() + " * from zenravel_commodity where uid=@uid" + str_sql + " and num<" + minid + " order by num desc";
                         }
                         cmd = new SqlCommand(str, conn);
@@ -155,12 +156,12 @@ public partial class wap_news : System.Web.UI.Page
                                 if (tmpint != 0)
                                 {
                                     // Text is cut only when longer than the limit. HTML is
-                                    // stripped before cutting, so a string that shrinks below the
-                                    // limit makes Substring throw.
+                                    // stripped before cutting, and the cut stops at the end of a
+                                    // string that shrinks below the limit.
                                     if (tmpstr1.Length > tmpint)
                                     {
                                         tmpstr1 = tools.htmlToText(tmpstr1);
-                                        tmpstr1 = tmpstr1.Substring(0, tmpint);
+                                        tmpstr1 = tmpstr1.Substring(0, Math.Min(tmpint, tmpstr1.Length));
                                     }
                                 }
                                 instr = instr.Replace(tmpstr, tmpstr1);
@@ -178,7 +179,7 @@ public partial class wap_news : System.Web.UI.Page
                                     if (tmpstr1.Length > tmpint)
                                     {
                                         tmpstr1 = tools.htmlToText(tmpstr1);
-                                        tmpstr1 = tmpstr1.Substring(0, tmpint);
+                                        tmpstr1 = tmpstr1.Substring(0, Math.Min(tmpint, tmpstr1.Length));
                                     }
                                 }
                                 instr = instr.Replace(tmpstr, tmpstr1);

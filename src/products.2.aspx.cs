@@ -118,9 +118,10 @@ if(uid!=""){
 			if(sid!=""){
 				cmd1.Parameters.AddWithValue("@sort", sid);
 			}
-			// Past the last row min(num) is NULL, which makes pageMinNum empty and leaves "num<"
-			// with no value in the SQL.
+			// Past the last row min(num) is NULL, which makes pageMinNum empty; it becomes 0, so
+			// num<0 finds no rows.
 			pageMinNum=cmd1.ExecuteScalar().ToString();
+			if(pageMinNum==""){pageMinNum="0";}
 			subsql= "select top "+cpNum.ToString()+" * from zenravel_commodity where uid=@uid"+sortRs+" and num<"+pageMinNum+" order by num desc";
 			}
 			cmd1 = new System.Data.SqlClient.SqlCommand(subsql, conn);
@@ -153,7 +154,7 @@ if(uid!=""){
 						if(titleNum!=0){
 							if(newpTitle.Length>titleNum){
 							newpTitle=tools.htmlToText(newpTitle);
-							newpTitle=newpTitle.Substring(0,titleNum);
+							newpTitle=newpTitle.Substring(0,Math.Min(titleNum,newpTitle.Length));
 							}
 						}
 					newcProductsListone=newcProductsListone.Replace(pTitle,newpTitle);

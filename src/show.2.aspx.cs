@@ -121,7 +121,7 @@ if(uid!=""){
 									// the cut is applied to the stripped text.
 									if(newpTitle.Length>titleNum){	
 									newpTitle=tools.htmlToText(newpTitle);
-									newpTitle=newpTitle.Substring(0,titleNum);
+									newpTitle=newpTitle.Substring(0,Math.Min(titleNum,newpTitle.Length));
 									}
 								}
 				outHtml=outHtml.Replace(pTitle,newpTitle);

@@ -112,7 +112,7 @@ public partial class wap_show : System.Web.UI.Page
                                     if (tmpstr1.Length > tmpint)
                                     {
                                         tmpstr1 = tools.htmlToText(tmpstr1);
-                                        tmpstr1 = tmpstr1.Substring(0, tmpint);
+                                        tmpstr1 = tmpstr1.Substring(0, Math.Min(tmpint, tmpstr1.Length));
                                     }
                                 }
                                 str = str.Replace(tmpstr, tmpstr1);

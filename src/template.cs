@@ -31,10 +31,10 @@ public class template
 
         SqlConnection sqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connStr"].ToString());
         sqlConnection.Open();
-        SqlCommand sqlCommand = new SqlCommand("update qth8_user_list set point=point+1 where uid=@uid", sqlConnection);
+        SqlCommand sqlCommand = new SqlCommand("update zenravel_user_list set point=point+1 where uid=@uid", sqlConnection);
         sqlCommand.Parameters.AddWithValue("@uid", sUid);
         sqlCommand.ExecuteNonQuery();
-        sqlCommand = new SqlCommand("select * from qth8_user_list where uid=@uid", sqlConnection);
+        sqlCommand = new SqlCommand("select * from zenravel_user_list where uid=@uid", sqlConnection);
         sqlCommand.Parameters.AddWithValue("@uid", sUid);
         SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
 
@@ -74,7 +74,7 @@ public class template
             {
                 int num = 0;
                 int.TryParse(Regex.Match(text4, "\\d+").ToString(), out num);
-                string[] array2 = sqlDataReader["qth8_sort_2"].ToString().Split(',');
+                string[] array2 = sqlDataReader["zenravel_sort_2"].ToString().Split(',');
                 string text5 = "";
                 int i = 0;
                
@@ -99,7 +99,7 @@ public class template
             {
                 int num = 0;
                 int.TryParse(Regex.Match(text6, "\\d+").ToString(), out num);
-                string[] array2 = sqlDataReader["qth8_sort_3"].ToString().Split(',');
+                string[] array2 = sqlDataReader["zenravel_sort_3"].ToString().Split(',');
                 string text7 = "";
                 int i = 0;
                 while (i < (int)array2.Length && (num - 1 >= i || num == 0))
@@ -300,7 +300,7 @@ public class template
                 }
             }
 
-            string text17 = "http://www." + sqlDataReader["qth8_user_name"].ToString() + "." + webinfo1.domain;
+            string text17 = "http://www." + sqlDataReader["zenravel_user_name"].ToString() + "." + webinfo1.domain;
             text = text.Replace("${cDomain}", text17);
             text = text.Replace("${cId}", sqlDataReader["uid"].ToString());
             text = text.Replace("${cName}", sqlDataReader["qth8_name"].ToString());
@@ -344,7 +344,7 @@ public class template
             int num = 0;
             int.TryParse(Regex.Match(Regex.Match(text22, "{cFeedback,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text23 = text22.Replace("<!--", "").Replace("-->", "").Replace("${cFeedback," + num.ToString() + "}", "");
-            string text24 = "select top " + num.ToString() + " * from qth8_user_mess where uid=@uid order by id desc";
+            string text24 = "select top " + num.ToString() + " * from zenravel_user_mess where uid=@uid order by id desc";
             sqlCommand = new SqlCommand(text24, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();
@@ -368,7 +368,7 @@ public class template
             int.TryParse(Regex.Match(Regex.Match(text27, "{cHot,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text28 = text27.Replace("<!--", "").Replace("-->", "").Replace("${cHot," + num.ToString() + "}", "");
             string text29 = " and sort2=1";
-            string text30 = "select top " + num.ToString() + " * from qth8_commodity where uid=@uid" + text29 + " order by num desc";
+            string text30 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid" + text29 + " order by num desc";
             sqlCommand = new SqlCommand(text30, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();
@@ -400,7 +400,7 @@ public class template
                         if (text2.Length > num2)
                         {
                             text2 = tools.htmlToText(text2);
-                            text2 = text2.Substring(0, num2);
+                            text2 = text2.Substring(0, Math.Min(num2, text2.Length));
                         }
                     }
                     text28 = text28.Replace(text33, text2);
@@ -418,7 +418,7 @@ public class template
                         if (text2.Length > num2)
                         {
                             text2 = tools.htmlToText(text2);
-                            text2 = text2.Substring(0, num2);
+                            text2 = text2.Substring(0, Math.Min(num2, text2.Length));
                         }
                     }
                     text28 = text28.Replace(text34, text2);
@@ -437,7 +437,7 @@ public class template
             int.TryParse(Regex.Match(Regex.Match(text35, "{cNews,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text36 = text35.Replace("<!--", "").Replace("-->", "").Replace("${cNews," + num.ToString() + "}", "");
             string text37 = " and messsort=2 and sort2=0";
-            string text38 = "select top " + num.ToString() + " * from qth8_commodity where uid=@uid" + text37 + " order by num desc";
+            string text38 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid" + text37 + " order by num desc";
             sqlCommand = new SqlCommand(text38, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();
@@ -471,7 +471,7 @@ public class template
                         if (text2.Length > num2)
                         {
                             text2 = tools.htmlToText(text2);
-                            text2 = text2.Substring(0, num2);
+                            text2 = text2.Substring(0, Math.Min(num2, text2.Length));
                         }
                     }
                     text36 = text36.Replace(text41, text2);
@@ -488,7 +488,7 @@ public class template
                         if (text2.Length > num2)
                         {
                             text2 = tools.htmlToText(text2);
-                            text2 = text2.Substring(0, num2);
+                            text2 = text2.Substring(0, Math.Min(num2, text2.Length));
                         }
                     }
                     text36 = text36.Replace(text42, text2);
@@ -507,7 +507,7 @@ public class template
             int.TryParse(Regex.Match(Regex.Match(text43, "{cProducts,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text44 = text43.Replace("<!--", "").Replace("-->", "").Replace("${cProducts," + num.ToString() + "}", "");
             string text45 = " and messsort=1 and sort2=0";
-            string text46 = "select top " + num.ToString() + " * from qth8_commodity where uid=@uid" + text45 + " order by num desc";
+            string text46 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid" + text45 + " order by num desc";
             sqlCommand = new SqlCommand(text46, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();
@@ -538,7 +538,7 @@ public class template
                         if (text2.Length > num2)
                         {
                             text2 = tools.htmlToText(text2);
-                            text2 = text2.Substring(0, num2);
+                            text2 = text2.Substring(0, Math.Min(num2, text2.Length));
                         }
                     }
                     text44 = text44.Replace(text49, text2);
@@ -555,7 +555,7 @@ public class template
                         if (text2.Length > num2)
                         {
                             text2 = tools.htmlToText(text2);
-                            text2 = text2.Substring(0, num2);
+                            text2 = text2.Substring(0, Math.Min(num2, text2.Length));
                         }
                     }
                     text44 = text44.Replace(text50, text2);
@@ -580,10 +580,10 @@ public class template
 
         SqlConnection sqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connStr"].ToString());
         sqlConnection.Open();
-        SqlCommand sqlCommand = new SqlCommand("update qth8_user_list set point=point+1 where uid=@uid", sqlConnection);
+        SqlCommand sqlCommand = new SqlCommand("update zenravel_user_list set point=point+1 where uid=@uid", sqlConnection);
         sqlCommand.Parameters.AddWithValue("@uid", sUid);
         sqlCommand.ExecuteNonQuery();
-        sqlCommand = new SqlCommand("select * from qth8_user_list where uid=@uid", sqlConnection);
+        sqlCommand = new SqlCommand("select * from zenravel_user_list where uid=@uid", sqlConnection);
         sqlCommand.Parameters.AddWithValue("@uid", sUid);
         SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
     
@@ -629,7 +629,7 @@ public class template
            {
                int num = 0;
                int.TryParse(Regex.Match(text4, "\\d+").ToString(), out num);
-               string[] array2 = sqlDataReader["qth8_sort_2"].ToString().Split(',');
+               string[] array2 = sqlDataReader["zenravel_sort_2"].ToString().Split(',');
                string text5 = "";
                int i = 0;
                while (i < (int)array2.Length && (num - 1 >= i || num == 0))
@@ -653,7 +653,7 @@ public class template
            {
                int num = 0;
                int.TryParse(Regex.Match(text6, "\\d+").ToString(), out num);
-               string[] array2 = sqlDataReader["qth8_sort_3"].ToString().Split(',');
+               string[] array2 = sqlDataReader["zenravel_sort_3"].ToString().Split(',');
                string text7 = "";
                int i = 0;
                while (i < (int)array2.Length && (num - 1 >= i || num == 0))
@@ -844,7 +844,7 @@ public class template
                     text = text.Replace(text14, text2);
                 }
             }
-            string text17 = "http://www." + sqlDataReader["qth8_user_name"].ToString() + "." + webinfo1.domain;
+            string text17 = "http://www." + sqlDataReader["zenravel_user_name"].ToString() + "." + webinfo1.domain;
             text = text.Replace("${cDomain}", text17);
             text = text.Replace("${cId}", sqlDataReader["uid"].ToString());
             text = text.Replace("${cName}", sqlDataReader["qth8_name"].ToString());
@@ -888,7 +888,7 @@ public class template
             int num = 0;
             int.TryParse(Regex.Match(Regex.Match(text14, "{cFeedback,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text22 = text14.Replace("<!--", "").Replace("-->", "").Replace("${cFeedback," + num.ToString() + "}", "");
-            string text23 = "select top " + num.ToString() + " * from qth8_user_mess where uid=@uid order by id desc";
+            string text23 = "select top " + num.ToString() + " * from zenravel_user_mess where uid=@uid order by id desc";
             sqlCommand = new SqlCommand(text23, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();
@@ -915,7 +915,7 @@ public class template
             int.TryParse(Regex.Match(Regex.Match(text26, "{cHot,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text27 = text26.Replace("<!--", "").Replace("-->", "").Replace("${cHot," + num.ToString() + "}", "");
             string text28 = " and sort2=1";
-            string text29 = "select top " + num.ToString() + " * from qth8_commodity where uid=@uid" + text28 + " order by num desc";
+            string text29 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid" + text28 + " order by num desc";
             sqlCommand = new SqlCommand(text29, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();
@@ -946,7 +946,7 @@ public class template
                         if (text2.Length > num2)
                         {
                             text2 = tools.htmlToText(text2);
-                            text2 = text2.Substring(0, num2);
+                            text2 = text2.Substring(0, Math.Min(num2, text2.Length));
                         }
                     }
                     text27 = text27.Replace(text32, text2);
@@ -963,7 +963,7 @@ public class template
                         if (text2.Length > num2)
                         {
                             text2 = tools.htmlToText(text2);
-                            text2 = text2.Substring(0, num2);
+                            text2 = text2.Substring(0, Math.Min(num2, text2.Length));
                         }
                     }
                     text27 = text27.Replace(text33, text2);
@@ -981,7 +981,7 @@ public class template
             int.TryParse(Regex.Match(Regex.Match(text34, "{cNews,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text35 = text34.Replace("<!--", "").Replace("-->", "").Replace("${cNews," + num.ToString() + "}", "");
             string text36 = " and messsort=2 and sort2=0";
-            string text37 = "select top " + num.ToString() + " * from qth8_commodity where uid=@uid" + text36 + " order by num desc";
+            string text37 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid" + text36 + " order by num desc";
             sqlCommand = new SqlCommand(text37, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();
@@ -1014,7 +1014,7 @@ public class template
                         if (text2.Length > num2)
                         {
                             text2 = tools.htmlToText(text2);
-                            text2 = text2.Substring(0, num2);
+                            text2 = text2.Substring(0, Math.Min(num2, text2.Length));
                         }
                     }
                     text35 = text35.Replace(text40, text2);
@@ -1032,7 +1032,7 @@ public class template
                         if (text2.Length > num2)
                         {
                             text2 = tools.htmlToText(text2);
-                            text2 = text2.Substring(0, num2);
+                            text2 = text2.Substring(0, Math.Min(num2, text2.Length));
                         }
                     }
                     text35 = text35.Replace(text41, text2);
@@ -1051,7 +1051,7 @@ public class template
             int.TryParse(Regex.Match(Regex.Match(text42, "{cProducts,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text43 = text42.Replace("<!--", "").Replace("-->", "").Replace("${cProducts," + num.ToString() + "}", "");
             string text44 = " and messsort=1 and sort2=0";
-            string text45 = "select top " + num.ToString() + " * from qth8_commodity where uid=@uid" + text44 + " order by num desc";
+            string text45 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid" + text44 + " order by num desc";
             sqlCommand = new SqlCommand(text45, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();   
@@ -1083,7 +1083,7 @@ public class template
                         if (text2.Length > num2)
                         {
                             text2 = tools.htmlToText(text2);
-                            text2 = text2.Substring(0, num2);
+                            text2 = text2.Substring(0, Math.Min(num2, text2.Length));
                         }
                     }
                     text43 = text43.Replace(text48, text2);
@@ -1101,7 +1101,7 @@ public class template
                         if (text2.Length > num2)
                         {
                             text2 = tools.htmlToText(text2);
-                            text2 = text2.Substring(0, num2);
+                            text2 = text2.Substring(0, Math.Min(num2, text2.Length));
                         }
                     }
                     text43 = text43.Replace(text49, text2);
