@@ -1,0 +1,87 @@
+using System.Security.Cryptography;
+using System.Text;
+
+namespace Site.Tests;
+
+/// <summary>The visitor-message post, /action/index.aspx?s=feedback, for the member "post" (uid 4).</summary>
+[Collection("site")]
+public class MessageTests(SiteFixture site)
+{
+    const string Referer = "http://post.localhost/feedback.aspx";
+
+    Page Send(string message, string id = "4", string? cookie = null, string validate = "") =>
+        site.Post("post.localhost", "/action/index.aspx?s=feedback&id=" + id,
+            new() { ["message"] = message, ["validate"] = validate }, Referer, cookie);
+
+    string Stored() => site.Sql("select group_concat(mess, '|') from (select mess from zenravel_user_mess where uid=4 order by id);");
+
+    [Fact]
+    public void MessageIsStoredAsHtmlAndShownNewestFirstOnTheFeedbackPage()
+    {
+        site.Sql("delete from zenravel_user_mess where uid=4;");
+        var answer = Send("Hello there");
+        Assert.Contains("alert(\"留言成功\")", answer.Body);
+        Assert.Contains($"window.location.replace(\"{Referer}\")", answer.Body);
+        Send("Second");
+        Assert.Equal("Hello&nbsp;there|Second", Stored());
+        Assert.Equal("127.0.0.1", site.Sql("select distinct ip from zenravel_user_mess where uid=4;"));
+        var list = site.Get("post.localhost", "/feedback.aspx").Part("<ul class=\"feedback\">");
+        Assert.Matches("(?s)<p>Second</p>.*<p>Hello&amp;nbsp;there</p>", list);
+    }
+
+    [Fact]
+    public void EmptyMessageIsRefusedAndNotStored()
+    {
+        site.Sql("delete from zenravel_user_mess where uid=4;");
+        Assert.Contains("alert(\"请输入内容\")", Send("").Body);
+        Assert.Equal("", Stored());
+    }
+
+    [Fact]
+    public void WordListedInTheSettingsIsStoredAsStars()
+    {
+        site.Sql("delete from zenravel_user_mess where uid=4;");
+        Send("buy spam now");
+        Assert.Equal("buy&nbsp;**&nbsp;now", Stored());
+    }
+
+    /// <summary>The captcha cookies the action reads: named from qth8DynamicForm and the ten-minute slot,
+    /// this one and the next, so that a slot that turns during the request still matches.</summary>
+    static string CaptchaCookie(string code)
+    {
+        int slot = DateTime.Now.Minute / 10;
+        string Name(int s) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("testform" + s))).ToLower().Substring(8, 8);
+        return $"{Name(slot)}={code}; {Name(slot + 1)}={code}";
+    }
+
+    [Fact]
+    public void CaptchaMustMatchTheOneTimeCookieWhenTheSettingAsksForIt()
+    {
+        site.Sql("delete from zenravel_user_mess where uid=4; update zenravel_webconfig set qth8s13='1';");
+        try
+        {
+            Assert.Contains("alert(\"验证码错误\")", Send("Nocookie", validate: "AB12").Body);
+            Assert.Contains("alert(\"验证码错误\")", Send("Wrongcode", cookie: CaptchaCookie("ab12"), validate: "CD34").Body);
+            var answer = Send("Rightcode", cookie: CaptchaCookie("ab12"), validate: "ab12");
+            Assert.Contains("alert(\"留言成功\")", answer.Body);
+            Assert.Equal("Rightcode", Stored());
+            Assert.Contains(answer.Cookies, c => c.StartsWith(CaptchaCookie("")[..9]) && c.Contains("expires="));
+        }
+        finally
+        {
+            site.Sql("update zenravel_webconfig set qth8s13='0';");
+        }
+    }
+
+    [Fact]
+    public void MissingOrNonNumericIdDoesNothing()
+    {
+        site.Sql("delete from zenravel_user_mess where uid=4;");
+        int before = int.Parse(site.Sql("select count(*) from zenravel_user_mess;"));
+        var missing = site.Post("post.localhost", "/action/index.aspx?s=feedback", new() { ["message"] = "Lost" }, Referer);
+        var word = Send("Lost", id: "abc");
+        Assert.Equal((200, ""), (missing.Status, missing.Body));
+        Assert.Equal((200, ""), (word.Status, word.Body));
+        Assert.Equal(before, int.Parse(site.Sql("select count(*) from zenravel_user_mess;")));
+    }
+}
