@@ -44,6 +44,7 @@ public sealed class SiteFixture : IDisposable
         work = Path.Combine(Path.GetTempPath(), "member-sites-tests-" + Guid.NewGuid().ToString("N"));
         Root = Path.Combine(work, "site");
         Copy(Path.Combine(repo, "site"), Root);
+        Directory.CreateDirectory(Path.Combine(Root, "App_Data"));
         Port = FreePort();
         Sql(File.ReadAllText(Path.Combine(repo, "db", "schema.sql"))
             + File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "rows.sql")).Replace("{port}", Port.ToString()));
