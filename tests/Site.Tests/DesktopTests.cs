@@ -1,22 +1,18 @@
-using System.Text.RegularExpressions;
-
 namespace Site.Tests;
 
 /// <summary>The desktop pages of a member: home, contact, feedback, products, news and item.</summary>
 [Collection("site")]
 public class DesktopTests(SiteFixture site)
 {
-    static string[] Titles(string html) => Regex.Matches(html, @"> ?((?:Product|News) \d\d)</a>").Select(m => m.Groups[1].Value).ToArray();
-
     [Fact]
     public void HomePageShowsHotItemsLatestNewsProductsAndMessages()
     {
         var page = site.Get("tea.localhost", "/index.aspx");
         Assert.Contains("/wap/index.aspx", page.Body[..page.Body.IndexOf("</head>")]);
-        Assert.Equal(["Product 03"], Titles(page.Part("<ul class=\"hot\">")));
-        Assert.Equal(["News 18", "News 17", "News 16", "News 15"], Titles(page.Part("<ul class=\"news\">")));
+        Assert.Equal(["Product 03"], page.Titles("<ul class=\"hot\">"));
+        Assert.Equal(["News 18", "News 17", "News 16", "News 15"], page.Titles("<ul class=\"news\">"));
         Assert.Contains("Green&nbsp;tea&nbsp;harvest", page.Part("<ul class=\"news\">"));
-        Assert.Equal(["Product 10", "Product 09", "Product 08", "Product 07", "Product 06", "Product 05"], Titles(page.Part("<ul class=\"products\">")));
+        Assert.Equal(["Product 10", "Product 09", "Product 08", "Product 07", "Product 06", "Product 05"], page.Titles("<ul class=\"products\">"));
         Assert.Matches("Thanks.*Welcome", page.Part("<ul class=\"feedback\">"));
     }
 
@@ -44,12 +40,12 @@ public class DesktopTests(SiteFixture site)
     public void ProductsListsOnlyProductsFiltersBySortAndPages()
     {
         var first = site.Get("tea.localhost", "/products.aspx");
-        Assert.Equal(["Product 10", "Product 09", "Product 08", "Product 07", "Product 06", "Product 05", "Product 04", "Product 03"], Titles(first.Part("<ul class=\"list\">")));
+        Assert.Equal(["Product 10", "Product 09", "Product 08", "Product 07", "Product 06", "Product 05", "Product 04", "Product 03"], first.Titles("<ul class=\"list\">"));
         Assert.Contains("第1/2页", first.Body);
         Assert.Contains("<a href=\"/products.aspx?s=0&p=2\">2</a>", first.Body);
-        Assert.Equal(["Product 02", "Product 01"], Titles(site.Get("tea.localhost", "/products.aspx?p=2").Part("<ul class=\"list\">")));
+        Assert.Equal(["Product 02", "Product 01"], site.Get("tea.localhost", "/products.aspx?p=2").Titles("<ul class=\"list\">"));
         var teaware = site.Get("tea.localhost", "/products.aspx?s=2");
-        Assert.Equal(["Product 10", "Product 08", "Product 06", "Product 04", "Product 02"], Titles(teaware.Part("<ul class=\"list\">")));
+        Assert.Equal(["Product 10", "Product 08", "Product 06", "Product 04", "Product 02"], teaware.Titles("<ul class=\"list\">"));
         Assert.Contains("<a href=\"/products.aspx?s=2&p=1\">1</a>", teaware.Part("<div class=\"pages\">", "</div>\n"));
     }
 
@@ -57,10 +53,10 @@ public class DesktopTests(SiteFixture site)
     public void NewsListsOnlyNewsFiltersBySortAndPages()
     {
         var first = site.Get("tea.localhost", "/news.aspx");
-        Assert.Equal(["News 18", "News 17", "News 16", "News 15", "News 14", "News 13", "News 12"], Titles(first.Part("<ul class=\"list\">")));
+        Assert.Equal(["News 18", "News 17", "News 16", "News 15", "News 14", "News 13", "News 12"], first.Titles("<ul class=\"list\">"));
         Assert.Contains("第1/2页", first.Body);
-        Assert.Equal(["News 11"], Titles(site.Get("tea.localhost", "/news.aspx?p=2").Part("<ul class=\"list\">")));
-        Assert.Equal(["News 18", "News 16", "News 14", "News 12"], Titles(site.Get("tea.localhost", "/news.aspx?s=2").Part("<ul class=\"list\">")));
+        Assert.Equal(["News 11"], site.Get("tea.localhost", "/news.aspx?p=2").Titles("<ul class=\"list\">"));
+        Assert.Equal(["News 18", "News 16", "News 14", "News 12"], site.Get("tea.localhost", "/news.aspx?s=2").Titles("<ul class=\"list\">"));
     }
 
     [Fact]
@@ -80,6 +76,7 @@ public class DesktopTests(SiteFixture site)
     [Theory]
     [InlineData("/show.aspx?mid=20")]
     [InlineData("/show.aspx")]
+    [InlineData("/wap/show.aspx?mid=20")]
     public void ShowOfAnotherMembersItemOrOfNoneGives404(string path)
     {
         var page = site.Get("tea.localhost", path);

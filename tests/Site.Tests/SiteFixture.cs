@@ -19,6 +19,10 @@ public sealed record Page(int Status, string Raw, string Body, string[] Cookies)
         Assert.True(from >= 0, start + " is not in the page");
         return Body[from..Body.IndexOf(end, from + start.Length, StringComparison.Ordinal)];
     }
+
+    /// <summary>The test rows' titles ("Product 01", "News 11") linked in that part, in order.</summary>
+    public string[] Titles(string start) =>
+        System.Text.RegularExpressions.Regex.Matches(Part(start), @"> ?((?:Product|News) \d\d)</a>").Select(m => m.Groups[1].Value).ToArray();
 }
 
 /// <summary>Runs ./run.sh on a port of its own over a copy of the web root whose database is

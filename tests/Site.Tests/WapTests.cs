@@ -6,8 +6,6 @@ namespace Site.Tests;
 [Collection("site")]
 public class WapTests(SiteFixture site)
 {
-    static string[] Titles(string html) => Regex.Matches(html, @"> ?((?:Product|News) \d\d)</a>").Select(m => m.Groups[1].Value).ToArray();
-
     [Theory]
     [InlineData("/wap/index.aspx", "Product 03")]
     [InlineData("/wap/about.aspx", "We sell&nbsp;tea.<br />Since 1990.")]
@@ -31,32 +29,24 @@ public class WapTests(SiteFixture site)
     public void ProductsFilterBySortAndPageWithPreviousAndNext()
     {
         var first = site.Get("tea.localhost", "/wap/products.aspx");
-        Assert.Equal(["Product 10", "Product 09", "Product 08", "Product 07", "Product 06", "Product 05"], Titles(first.Part("<ul class=\"list\">")));
+        Assert.Equal(["Product 10", "Product 09", "Product 08", "Product 07", "Product 06", "Product 05"], first.Titles("<ul class=\"list\">"));
         Assert.Contains("第1/2页", first.Body);
         Assert.Contains("<a href=\"/wap/products.aspx?s=0&p=2\">下一页</a>", first.Body);
         var second = site.Get("tea.localhost", "/wap/products.aspx?p=2");
-        Assert.Equal(["Product 04", "Product 03", "Product 02", "Product 01"], Titles(second.Part("<ul class=\"list\">")));
+        Assert.Equal(["Product 04", "Product 03", "Product 02", "Product 01"], second.Titles("<ul class=\"list\">"));
         Assert.Contains("<a href=\"/wap/products.aspx?s=0&p=1\">上一页</a>", second.Body);
-        Assert.Equal(["Product 09", "Product 07", "Product 05", "Product 03", "Product 01"], Titles(site.Get("tea.localhost", "/wap/products.aspx?s=1").Part("<ul class=\"list\">")));
+        Assert.Equal(["Product 09", "Product 07", "Product 05", "Product 03", "Product 01"], site.Get("tea.localhost", "/wap/products.aspx?s=1").Titles("<ul class=\"list\">"));
     }
 
     [Fact]
     public void NewsFilterBySortAndPageWithPreviousAndNext()
     {
         var first = site.Get("tea.localhost", "/wap/news.aspx");
-        Assert.Equal(["News 18", "News 17", "News 16", "News 15", "News 14"], Titles(first.Part("<ul class=\"list\">")));
+        Assert.Equal(["News 18", "News 17", "News 16", "News 15", "News 14"], first.Titles("<ul class=\"list\">"));
         Assert.Contains("<a href=\"/wap/news.aspx?s=0&p=2\">下一页</a>", first.Body);
         var second = site.Get("tea.localhost", "/wap/news.aspx?p=2");
-        Assert.Equal(["News 13", "News 12", "News 11"], Titles(second.Part("<ul class=\"list\">")));
+        Assert.Equal(["News 13", "News 12", "News 11"], second.Titles("<ul class=\"list\">"));
         Assert.Contains("<a href=\"/wap/news.aspx?s=0&p=1\">上一页</a>", second.Body);
-        Assert.Equal(["News 17", "News 15", "News 13", "News 11"], Titles(site.Get("tea.localhost", "/wap/news.aspx?s=1").Part("<ul class=\"list\">")));
-    }
-
-    [Fact]
-    public void ShowOfAnotherMembersItemGives404()
-    {
-        var page = site.Get("tea.localhost", "/wap/show.aspx?mid=20");
-        Assert.Equal(404, page.Status);
-        Assert.Contains("No member site or page was found", page.Body);
+        Assert.Equal(["News 17", "News 15", "News 13", "News 11"], site.Get("tea.localhost", "/wap/news.aspx?s=1").Titles("<ul class=\"list\">"));
     }
 }
