@@ -16,17 +16,22 @@ public class MessageTests(SiteFixture site)
     string Stored() => site.Sql("select group_concat(mess, '|') from (select mess from zenravel_user_mess where uid=4 order by id);");
 
     [Fact]
-    public void MessageIsStoredAsHtmlAndShownNewestFirstOnTheFeedbackPage()
+    public void MessageIsStoredAsHtmlAndShownAsTypedNewestFirst()
     {
         site.Sql("delete from zenravel_user_mess where uid=4;");
-        var answer = Send("Hello there");
+        var answer = Send("Hello there\r\nsecond line");
         Assert.Contains("alert(\"留言成功\")", answer.Body);
         Assert.Contains($"window.location.replace(\"{Referer}\")", answer.Body);
-        Send("Second");
-        Assert.Equal("Hello&nbsp;there|Second", Stored());
+        Assert.Equal("Hello&nbsp;there<br />second&nbsp;line", Stored());
         Assert.Equal("127.0.0.1", site.Sql("select distinct ip from zenravel_user_mess where uid=4;"));
-        var list = site.Get("post.localhost", "/feedback.aspx").Part("<ul class=\"feedback\">");
-        Assert.Matches("(?s)<p>Second</p>.*<p>Hello&amp;nbsp;there</p>", list);
+        site.Sql("insert into zenravel_user_mess (uid, mid, mess, ip) values (4, 0, '<b>x</b>', '127.0.0.1');");
+        foreach (var path in new[] { "/feedback.aspx", "/index.aspx", "/wap/feedback.aspx", "/wap/index.aspx" })
+        {
+            var list = site.Get("post.localhost", path).Body;
+            Assert.Matches("(?s)&lt;b&gt;x&lt;/b&gt;.*Hello there\r\nsecond line", list);
+            Assert.DoesNotContain("nbsp;", list);
+            Assert.DoesNotContain("<br />", list);
+        }
     }
 
     [Fact]
