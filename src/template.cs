@@ -354,7 +354,7 @@ public class template
             {
                 text23 = text26;
                 text23 = text23.Replace("${pDate}", Convert.ToDateTime(sqlDataReader["msdate"].ToString()).ToString("yyyy-MM-dd"));
-                text23 = text23.Replace("${pContent}", HttpUtility.HtmlEncode(tools.htmlToText(sqlDataReader["mess"].ToString())));
+                text23 = text23.Replace("${pContent}", sqlDataReader["mess"].ToString());
                 text25 += text23;
             }
             text = text.Replace(text22, text25);
@@ -899,7 +899,7 @@ public class template
             {
                 text22 = text25;
                 text22 = text22.Replace("${pDate}", Convert.ToDateTime(sqlDataReader["msdate"].ToString()).ToString("yyyy-MM-dd"));
-                text22 = text22.Replace("${pContent}", HttpUtility.HtmlEncode(tools.htmlToText(sqlDataReader["mess"].ToString())));
+                text22 = text22.Replace("${pContent}", sqlDataReader["mess"].ToString());
                 text24 += text22;
             }
 

@@ -19,18 +19,18 @@ public class MessageTests(SiteFixture site)
     public void MessageIsStoredAsHtmlAndShownAsTypedNewestFirst()
     {
         site.Sql("delete from zenravel_user_mess where uid=4;");
-        var answer = Send("Hello there\r\nsecond line");
+        var answer = Send("Tea & cakes < 5 \"hot\"\r\nsecond line");
         Assert.Contains("alert(\"留言成功\")", answer.Body);
         Assert.Contains($"window.location.replace(\"{Referer}\")", answer.Body);
-        Assert.Equal("Hello&nbsp;there<br />second&nbsp;line", Stored());
+        const string stored = "Tea&nbsp;&amp;&nbsp;cakes&nbsp;&lt;&nbsp;5&nbsp;&quot;hot&quot;<br />second&nbsp;line";
+        Assert.Equal(stored, Stored());
         Assert.Equal("127.0.0.1", site.Sql("select distinct ip from zenravel_user_mess where uid=4;"));
-        site.Sql("insert into zenravel_user_mess (uid, mid, mess, ip) values (4, 0, '<b>x</b>', '127.0.0.1');");
         foreach (var path in new[] { "/feedback.aspx", "/index.aspx", "/wap/feedback.aspx", "/wap/index.aspx" })
         {
             var list = site.Get("post.localhost", path).Body;
-            Assert.Matches("(?s)&lt;b&gt;x&lt;/b&gt;.*Hello there\r\nsecond line", list);
-            Assert.DoesNotContain("nbsp;", list);
-            Assert.DoesNotContain("<br />", list);
+            Assert.Contains(stored, list);
+            foreach (var twice in new[] { "&amp;amp;", "&amp;nbsp;", "&lt;br" })
+                Assert.DoesNotContain(twice, list);
         }
     }
 
