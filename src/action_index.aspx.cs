@@ -72,12 +72,15 @@ public partial class action_index : System.Web.UI.Page
                 {
                     // A 404 or other HTTP error status still carries the page body, which is read
                     // from the exception's response. A failure with no response, such as a DNS
-                    // error, has a null Response and throws here.
+                    // error, leaves strhtml empty.
                     HttpWebResponse response = (System.Net.HttpWebResponse)e1.Response;
-                    StreamReader myreader = new System.IO.StreamReader(response.GetResponseStream(), System.Text.Encoding.GetEncoding("gb2312"));
-                    strhtml = myreader.ReadToEnd();
-                    myreader.Close();
-                    response.Close();
+                    if (response != null)
+                    {
+                        StreamReader myreader = new System.IO.StreamReader(response.GetResponseStream(), System.Text.Encoding.GetEncoding("gb2312"));
+                        strhtml = myreader.ReadToEnd();
+                        myreader.Close();
+                        response.Close();
+                    }
                 }
                 Response.Write(strhtml);
             }
@@ -139,9 +142,10 @@ public partial class action_index : System.Web.UI.Page
                         Response.Cookies[valValidateMode1].Value = "";
                         Response.Cookies[valValidateMode1].Expires = DateTime.Now.AddHours(-1);
                     }
-                    // An empty stored value is always rejected, so a blank answer cannot match a
-                    // missing cookie.
-                    if (validate != valSessionValidate || valSessionValidate == "")
+                    // The cookie holds the 16-character md5 of dynamicform and the code in capitals,
+                    // so a visitor cannot choose a cookie that matches an answer of their own. An
+                    // empty stored value is always rejected.
+                    if (tools.md5(UrlOpe.dynamicform + validate, 16).ToUpper() != valSessionValidate || valSessionValidate == "")
                     {
                         isInset = false;
                         strMsg = "验证码错误";
@@ -170,17 +174,23 @@ public partial class action_index : System.Web.UI.Page
                     cmd.Parameters.AddWithValue("@mess", message);
                     cmd.Parameters.AddWithValue("@ip", ip);
                     conn.Open();
-                    cmd.ExecuteNonQuery();
-                    conn.Close();
-                    conn.Dispose();
+                    try
+                    {
+                        cmd.ExecuteNonQuery();
+                    }
+                    finally
+                    {
+                        conn.Close();
+                        conn.Dispose();
+                    }
                     strMsg = "留言成功";
                 }
                 Session["AdeadValidate"] = "";
                 Response.Write("<script type=\"text/javascript\" language=\"javascript\">\n");
                 Response.Write("alert(\"" + strMsg + "\")\n");
-                // Redirects back to the referring page. A request with no Referer header throws
-                // here.
-                Response.Write("window.location.replace(\"" + HttpUtility.JavaScriptStringEncode(Request.ServerVariables["HTTP_REFERER"].ToString()) + "\")\n");
+                // Redirects back to the referring page, or to the member's home page when the
+                // request has no Referer header.
+                Response.Write("window.location.replace(\"" + HttpUtility.JavaScriptStringEncode(Request.ServerVariables["HTTP_REFERER"] ?? "/") + "\")\n");
                 Response.Write("</script>");
             }            
         } 

@@ -128,7 +128,7 @@ public class tools
 		{
             string tempStr = HttpContext.Current.Request.QueryString[str].ToString();
 
-            tempStr = System.Text.RegularExpressions.Regex.Replace(tempStr, @"and|exec|insert|select|delete|update|count|chr|mid|master|truncate|char|declare|'", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            tempStr = System.Text.RegularExpressions.Regex.Replace(tempStr, @"\b(and|exec|insert|select|delete|update|count|chr|mid|master|truncate|char|declare)\b|'", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             tempStr = HttpContext.Current.Server.HtmlEncode(tempStr);
 		    return tempStr;
 		}
@@ -175,7 +175,7 @@ public class tools
 		if(HttpContext.Current.Request.Form[str]!=null)
 		{
             string tempStr = HttpContext.Current.Request.Form[str].ToString();
-            tempStr=System.Text.RegularExpressions.Regex.Replace(tempStr, @"and|exec|insert|select|delete|update|count|chr|mid|master|truncate|char|declare|'", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            tempStr=System.Text.RegularExpressions.Regex.Replace(tempStr, @"\b(and|exec|insert|select|delete|update|count|chr|mid|master|truncate|char|declare)\b|'", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             tempStr = HttpContext.Current.Server.HtmlEncode(tempStr);
             return tempStr;
 		}
@@ -289,7 +289,7 @@ public class tools
             System.Data.SqlClient.SqlCommand comm = new System.Data.SqlClient.SqlCommand("select top 1 zenravel_today_Date from zenravel_user_list where id=@id", conn);
             comm.Parameters.AddWithValue("@id", id);
             conn.Open();
-            string today = DateTime.Today.Day.ToString();
+            string today = DateTime.Today.ToString("yyyyMMdd");
 
             if (comm.ExecuteScalar().ToString() != today)
             {
@@ -297,7 +297,7 @@ public class tools
             }
             else
             {
-                comm = new System.Data.SqlClient.SqlCommand("update zenravel_user_list set zenravel_today_Point=todayPoint+1,point=point+1 where id=@id", conn);
+                comm = new System.Data.SqlClient.SqlCommand("update zenravel_user_list set zenravel_today_Point=zenravel_today_Point+1,point=point+1 where id=@id", conn);
             }
             comm.Parameters.AddWithValue("@id", id);
             comm.ExecuteNonQuery();
@@ -359,8 +359,9 @@ public class tools
         if (HttpContext.Current.Request.ServerVariables["HTTP_REFERER"] != null)
         {
             string serverName = HttpContext.Current.Request.ServerVariables["SERVER_NAME"].ToString();
-            string fromReferer = HttpContext.Current.Request.ServerVariables["HTTP_REFERER"].ToString().Substring(7, serverName.Length);
-            if (serverName == fromReferer)
+            Uri refererUri;
+            string fromReferer = Uri.TryCreate(HttpContext.Current.Request.ServerVariables["HTTP_REFERER"].ToString(), UriKind.Absolute, out refererUri) ? refererUri.Host : "";
+            if (string.Equals(serverName, fromReferer, StringComparison.OrdinalIgnoreCase))
             {
                 return true;
             }

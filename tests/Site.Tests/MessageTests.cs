@@ -19,10 +19,10 @@ public class MessageTests(SiteFixture site)
     public void MessageIsStoredAsHtmlAndShownAsTypedNewestFirst()
     {
         site.Sql("delete from zenravel_user_mess where uid=4;");
-        var answer = Send("Tea & cakes < 5 \"hot\"\r\nsecond line");
+        var answer = Send("Tea & candy < 5 \"hot\"\r\nmandarin discount");
         Assert.Contains("alert(\"留言成功\")", answer.Body);
         Assert.Contains($"window.location.replace(\"{Referer}\")", answer.Body);
-        const string stored = "Tea&nbsp;&amp;&nbsp;cakes&nbsp;&lt;&nbsp;5&nbsp;&quot;hot&quot;<br />second&nbsp;line";
+        const string stored = "Tea&nbsp;&amp;&nbsp;candy&nbsp;&lt;&nbsp;5&nbsp;&quot;hot&quot;<br />mandarin&nbsp;discount";
         Assert.Equal(stored, Stored());
         Assert.Equal("127.0.0.1", site.Sql("select distinct ip from zenravel_user_mess where uid=4;"));
         foreach (var path in new[] { "/feedback.aspx", "/index.aspx", "/wap/feedback.aspx", "/wap/index.aspx" })
@@ -32,6 +32,9 @@ public class MessageTests(SiteFixture site)
             foreach (var twice in new[] { "&amp;amp;", "&amp;nbsp;", "&lt;br" })
                 Assert.DoesNotContain(twice, list);
         }
+        var noReferer = site.Post("post.localhost", "/action/index.aspx?s=feedback&id=4", new() { ["message"] = "Again" });
+        Assert.Equal(200, noReferer.Status);
+        Assert.Contains("window.location.replace(\"/\")", noReferer.Body);
     }
 
     [Fact]
@@ -50,13 +53,15 @@ public class MessageTests(SiteFixture site)
         Assert.Equal("buy&nbsp;**&nbsp;now", Stored());
     }
 
+    /// <summary>tools.md5(text, 16): the middle 16 hex digits of the MD5.</summary>
+    static string Md5(string text) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text))).ToLower().Substring(8, 16);
+
     /// <summary>The captcha cookies the action reads: named from qth8DynamicForm and the ten-minute slot,
     /// this one and the next, so that a slot that turns during the request still matches.</summary>
-    static string CaptchaCookie(string code)
+    static string CaptchaCookie(string value)
     {
         int slot = DateTime.Now.Minute / 10;
-        string Name(int s) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("testform" + s))).ToLower().Substring(8, 8);
-        return $"{Name(slot)}={code}; {Name(slot + 1)}={code}";
+        return $"{Md5("testform" + slot)[..8]}={value}; {Md5("testform" + (slot + 1))[..8]}={value}";
     }
 
     [Fact]
@@ -66,8 +71,9 @@ public class MessageTests(SiteFixture site)
         try
         {
             Assert.Contains("alert(\"验证码错误\")", Send("Nocookie", validate: "AB12").Body);
-            Assert.Contains("alert(\"验证码错误\")", Send("Wrongcode", cookie: CaptchaCookie("ab12"), validate: "CD34").Body);
-            var answer = Send("Rightcode", cookie: CaptchaCookie("ab12"), validate: "ab12");
+            Assert.Contains("alert(\"验证码错误\")", Send("Wrongcode", cookie: CaptchaCookie(Md5("testformAB12")), validate: "CD34").Body);
+            Assert.Contains("alert(\"验证码错误\")", Send("Ownvalue", cookie: CaptchaCookie("ab12"), validate: "ab12").Body);
+            var answer = Send("Rightcode", cookie: CaptchaCookie(Md5("testformAB12")), validate: "ab12");
             Assert.Contains("alert(\"留言成功\")", answer.Body);
             Assert.Equal("Rightcode", Stored());
             Assert.Contains(answer.Cookies, c => c.StartsWith(CaptchaCookie("")[..9]) && c.Contains("expires="));
