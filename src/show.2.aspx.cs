@@ -154,13 +154,14 @@ if(uid!=""){
 				outHtml = "";
 				
 					// The 404 status is set before the transfer so the notice page goes out with
-					// it.
+					// it; the reader and connection are closed first, as the transfer ends the
+					// request.
 					Response.Status = "404 Not Found";//如果没有可读项则跳转到404页面
-					Server . Transfer ( "~/action/index.aspx?s=tishi&t=notfound" ) ; 
-					System . Web . HttpContext . Current . Response . End ( );
 				rd.Close();
 				conn.Close();
 				conn.Dispose();
+					Server . Transfer ( "~/action/index.aspx?s=tishi&t=notfound" ) ; 
+					System . Web . HttpContext . Current . Response . End ( );
 
 			}
 			// When Response.End has run in the not-found branch, control does not reach these

@@ -149,7 +149,10 @@ public partial class wap_show : System.Web.UI.Page
                             str = "";
                             this.Response.Status = "404 Not Found";
                             // Server.Transfer ends the request, so the lines after it do not run
-                            // on this branch.
+                            // on this branch: the reader and connection are closed before it.
+                            sdr.Close();
+                            conn.Close();
+                            conn.Dispose();
                             Server.Transfer("~/action/index.aspx?s=tishi&t=notfound");
                             HttpContext.Current.Response.End();
                         }

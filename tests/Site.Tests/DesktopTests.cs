@@ -11,7 +11,7 @@ public class DesktopTests(SiteFixture site)
         Assert.Contains("/wap/index.aspx", page.Body[..page.Body.IndexOf("</head>")]);
         Assert.Equal(["Product 03"], page.Titles("<ul class=\"hot\">"));
         Assert.Equal(["News 18", "News 17", "News 16", "News 15"], page.Titles("<ul class=\"news\">"));
-        Assert.Contains("Green&nbsp;tea&nbsp;harvest", page.Part("<ul class=\"news\">"));
+        Assert.Contains(">Green  tea  harvest</a>", page.Part("<ul class=\"news\">"));
         Assert.Equal(["Product 10", "Product 09", "Product 08", "Product 07", "Product 06", "Product 05"], page.Titles("<ul class=\"products\">"));
         Assert.Matches("Thanks.*Welcome", page.Part("<ul class=\"feedback\">"));
     }

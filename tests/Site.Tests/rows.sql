@@ -11,7 +11,8 @@ insert into zenravel_user_list (uid, zenravel_user_name, zenravel_Domain, zenrav
 insert into zenravel_user_list (uid, zenravel_user_name, zenravel_vip, qth8_name) values
   (2, 'closed', 0, 'Closed Shop'), (3, 'other', 1, 'Other Shop'), (4, 'post', 1, 'Post Shop');
 
--- Ten products of "tea" (odd: Green tea, even: Teaware; product 03 is hot), nine news, one item of "other".
+-- Ten products of "tea" (odd: Green tea, even: Teaware; product 03 is hot), nine news, two items of "other" (21 is hot).
+-- News 19 and the items have texts that htmlToText shortens from above the skins' limits to below them.
 insert into zenravel_commodity (id, uid, title, content, sort, sort2, messsort, num, price, pic_path, ms_date) values
   (1, 1, 'Product 01', 'Text 01', 'Green tea', 0, 1, 1, 0, '', '2026-10-01 10:00:00'),
   (2, 1, 'Product 02', 'Text 02', 'Teaware', 0, 1, 2, 12, 'upload/p02.jpg', '2026-10-02 10:00:00'),
@@ -31,8 +32,9 @@ insert into zenravel_commodity (id, uid, title, content, sort, sort2, messsort, 
   (16, 1, 'News 16', 'Story 16', 'Tea notes', 0, 2, 16, 0, '', '2026-11-06 10:00:00'),
   (17, 1, 'News 17', 'Story 17', 'Company news', 0, 2, 17, 0, '', '2026-11-07 10:00:00'),
   (18, 1, 'News 18', 'Story 18', 'Tea notes', 0, 2, 18, 0, '', '2026-11-08 10:00:00'),
-  (19, 1, 'Green&nbsp;tea&nbsp;harvest', 'Story 19', 'Company news', 0, 2, 19, 0, '', '2026-11-09 10:00:00'),
-  (20, 3, 'Other item', 'Not of tea', 'Misc', 0, 1, 20, 0, '', '2026-11-10 10:00:00');
+  (19, 1, 'Green&nbsp;&nbsp;tea&nbsp;&nbsp;harvest', 'Picked&nbsp;in&nbsp;spring&nbsp;on&nbsp;the&nbsp;hills', 'Company news', 0, 2, 19, 0, '', '2026-11-09 10:00:00'),
+  (20, 3, 'Other&nbsp;&nbsp;&nbsp;item', 'A&nbsp;pot&nbsp;of&nbsp;red&nbsp;clay&nbsp;by&nbsp;hand', 'Misc', 0, 1, 20, 0, '', '2026-11-10 10:00:00'),
+  (21, 3, 'Hot&nbsp;&nbsp;&nbsp;pot', '', 'Misc', 1, 1, 21, 0, '', '2026-11-11 10:00:00');
 
 insert into zenravel_user_mess (uid, mess, ip, msdate) values
   (1, 'Welcome', '127.0.0.1', '2026-11-20 09:00:00'),
