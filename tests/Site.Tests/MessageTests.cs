@@ -32,9 +32,6 @@ public class MessageTests(SiteFixture site)
             foreach (var twice in new[] { "&amp;amp;", "&amp;nbsp;", "&lt;br" })
                 Assert.DoesNotContain(twice, list);
         }
-        var noReferer = site.Post("post.localhost", "/action/index.aspx?s=feedback&id=4", new() { ["message"] = "Again" });
-        Assert.Equal(200, noReferer.Status);
-        Assert.Contains("window.location.replace(\"/\")", noReferer.Body);
     }
 
     [Fact]

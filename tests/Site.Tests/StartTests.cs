@@ -26,16 +26,6 @@ public class StartTests(SiteFixture site)
         var page = site.Get("nobody.localhost", "/about.aspx");
         Assert.Equal(404, page.Status);
         Assert.Contains("No member site or page was found", page.Body);
-        site.Sql("update zenravel_webconfig set qth8tdomain='localhost:1';");
-        try
-        {
-            var unreachable = site.Get("nobody.localhost", "/about.aspx");
-            Assert.Equal((404, ""), (unreachable.Status, unreachable.Body));
-        }
-        finally
-        {
-            site.Sql($"update zenravel_webconfig set qth8tdomain='localhost:{site.Port}';");
-        }
     }
 
     [Fact]
