@@ -62,7 +62,7 @@ public partial class action_index : System.Web.UI.Page
                 request.Credentials = CredentialCache.DefaultCredentials;
                 try
                 {
-                    System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse(); ;
+                    System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse();
                     StreamReader myreader = new System.IO.StreamReader(response.GetResponseStream(), System.Text.Encoding.GetEncoding("gb2312"));
                     strhtml = myreader.ReadToEnd();
                     myreader.Close();

@@ -174,7 +174,7 @@ if(uid!=""){
 			rd1.Close();
 			//页码
 			int nowPageAll=totalNum/cnNum;
-			float totalYu=(float)totalNum % (float)cnNum;
+			float totalYu=totalNum % cnNum;
 			if(totalYu>0){
 			nowPageAll++;
 			}

@@ -181,7 +181,7 @@ if(uid!=""){
 			rd1.Close();
 			//页码
 			int nowPageAll=totalNum/cpNum;
-			float totalYu=(float)totalNum % (float)cpNum;
+			float totalYu=totalNum % cpNum;
 			if(totalYu>0){
 			nowPageAll++;
 			}

@@ -78,10 +78,10 @@ public class template
                 string text5 = "";
                 int i = 0;
                
-                while (i < (int)array2.Length && (num - 1 >= i || num == 0))
+                while (i < array2.Length && (num - 1 >= i || num == 0))
                 {
                     string text3 = "";
-                    if (i == (int)array2.Length - 1 || i == num - 1)
+                    if (i == array2.Length - 1 || i == num - 1)
                     {
                         text3 = " class=\"ei\"";
                     }
@@ -102,10 +102,10 @@ public class template
                 string[] array2 = sqlDataReader["zenravel_sort_3"].ToString().Split(',');
                 string text7 = "";
                 int i = 0;
-                while (i < (int)array2.Length && (num - 1 >= i || num == 0))
+                while (i < array2.Length && (num - 1 >= i || num == 0))
                 {
                     string text3 = "";
-                    if (i == (int)array2.Length - 1 || i == num - 1)
+                    if (i == array2.Length - 1 || i == num - 1)
                     {
                         text3 = " class=\"ei\"";
                     }
@@ -125,14 +125,14 @@ public class template
                 string[] array2 = sqlDataReader["qth8_link"].ToString().Split(',');
                 string text9 = "";
                 int i = 0;
-                while (i < (int)array2.Length - 1)
+                while (i < array2.Length - 1)
                 {
                     string text3 = "";
                     if (i == 0)
                     {
                         text3 = " class=\"fi\"";
                     }
-                    if (i == (int)array2.Length - 2)
+                    if (i == array2.Length - 2)
                     {
                         text3 = " class=\"ei\"";
                     }
@@ -598,7 +598,7 @@ public class template
                    string[] array = text2.Split(',');
                 text2 = "";
                 int i = 0;
-                while (i < (int)array.Length - 1)
+                while (i < array.Length - 1)
                 {
                     string[] array2 = array[i].Split('|');
                     string text3 = "";
@@ -606,7 +606,7 @@ public class template
                         {
                             text3 = " class=\"fi\"";
                         }
-                        if (i == (int)array.Length - 2)
+                        if (i == array.Length - 2)
                         {
                             text3 = " class=\"ei\"";
                         }
@@ -632,10 +632,10 @@ public class template
                string[] array2 = sqlDataReader["zenravel_sort_2"].ToString().Split(',');
                string text5 = "";
                int i = 0;
-               while (i < (int)array2.Length && (num - 1 >= i || num == 0))
+               while (i < array2.Length && (num - 1 >= i || num == 0))
                {
                    string text3 = "";
-                    if (i == (int)array2.Length - 1 || i == num - 1)
+                    if (i == array2.Length - 1 || i == num - 1)
                     {
                         text3 = " class=\"ei\"";
                     }
@@ -656,10 +656,10 @@ public class template
                string[] array2 = sqlDataReader["zenravel_sort_3"].ToString().Split(',');
                string text7 = "";
                int i = 0;
-               while (i < (int)array2.Length && (num - 1 >= i || num == 0))
+               while (i < array2.Length && (num - 1 >= i || num == 0))
                {
                    string text3 = "";
-                    if (i == (int)array2.Length - 1 || i == num - 1)
+                    if (i == array2.Length - 1 || i == num - 1)
                     {
                         text3 = " class=\"ei\"";
                     }
@@ -679,14 +679,14 @@ public class template
                string[] array2 = sqlDataReader["qth8_link"].ToString().Split(',');
                string text9 = "";
                int i = 0;
-               while (i < (int)array2.Length - 1)
+               while (i < array2.Length - 1)
                {
                    string text3 = "";
                     if (i == 0)
                     {
                         text3 = " class=\"fi\"";
                     }
-                    if (i == (int)array2.Length - 2)
+                    if (i == array2.Length - 2)
                     {
                         text3 = " class=\"ei\"";
                     }

@@ -439,7 +439,7 @@ public class tools
     /// <returns></returns>
     public static string textToHtml(string str)
     {
-        return str.Replace(Convert.ToString(' '), "&nbsp;").Replace("\r\n", "<br />").ToString();
+        return str.Replace(" ", "&nbsp;").Replace("\r\n", "<br />").ToString();
     }
 
     /// <summary>
@@ -449,7 +449,7 @@ public class tools
     /// <returns></returns>
     public static string htmlToText(string str)
     {
-        return  System.Text.RegularExpressions.Regex.Replace(str,"<br[\\s\\S]*?>","\r\n",System.Text.RegularExpressions.RegexOptions.IgnoreCase).Replace("&nbsp;", Convert.ToString(' ')).ToString();
+        return  System.Text.RegularExpressions.Regex.Replace(str,"<br[\\s\\S]*?>","\r\n",System.Text.RegularExpressions.RegexOptions.IgnoreCase).Replace("&nbsp;", " ").ToString();
     }
 
     /// <summary>
