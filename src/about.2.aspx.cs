@@ -4,21 +4,21 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls; 
 public class about : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState 
 {
-    protected System . Web . Profile . DefaultProfile Profile {
+    protected System.Web.Profile.DefaultProfile Profile {
 
         get {
 
-            return ( ( System . Web . Profile . DefaultProfile ) ( this . Context . Profile ) );
+            return (System.Web.Profile.DefaultProfile)this.Context.Profile;
 
         }
 
     }
 
-    protected System . Web . HttpApplication ApplicationInstance
+    protected System.Web.HttpApplication ApplicationInstance
 { 
     get 
     { 
-        return this . Context . ApplicationInstance; 
+        return this.Context.ApplicationInstance; 
     } 
     }
 
@@ -49,15 +49,15 @@ if(uid!=""){
 			Response.Write(outHtml);
 			Response.End();
 		}else{
-			Server . Transfer ( "/action/index.aspx?s=tishi&t=vip" ) ; 
-				System . Web . HttpContext . Current . Response . End ( );
+			Server.Transfer("/action/index.aspx?s=tishi&t=vip");
+				System.Web.HttpContext.Current.Response.End();
 				
 		}
 	}else{
 		
 					Response.Status = "404 Not Found";
-					Server . Transfer ( "~/action/index.aspx?s=tishi&t=notfound" ) ; 
-					System . Web . HttpContext . Current . Response . End ( );
+					Server.Transfer("~/action/index.aspx?s=tishi&t=notfound");
+					System.Web.HttpContext.Current.Response.End();
 	}
 }
 }

@@ -4,21 +4,21 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls; 
 public class index : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState 
 { 
-    protected System . Web . Profile . DefaultProfile Profile {
+    protected System.Web.Profile.DefaultProfile Profile {
 
         get {
 
-            return ( ( System . Web . Profile . DefaultProfile ) ( this . Context . Profile ) );
+            return (System.Web.Profile.DefaultProfile)this.Context.Profile;
 
         }
 
     }
 
-    protected System . Web . HttpApplication ApplicationInstance
+    protected System.Web.HttpApplication ApplicationInstance
 { 
     get 
     { 
-        return this . Context . ApplicationInstance; 
+        return this.Context.ApplicationInstance; 
     } 
 }
 

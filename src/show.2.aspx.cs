@@ -4,21 +4,21 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls; 
 public class show : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState 
 { 
-    protected System . Web . Profile . DefaultProfile Profile {
+    protected System.Web.Profile.DefaultProfile Profile {
 
         get {
 
-            return ( ( System . Web . Profile . DefaultProfile ) ( this . Context . Profile ) );
+            return (System.Web.Profile.DefaultProfile)this.Context.Profile;
 
         }
 
     }
 
-    protected System . Web . HttpApplication ApplicationInstance
+    protected System.Web.HttpApplication ApplicationInstance
 { 
     get 
     { 
-        return this . Context . ApplicationInstance; 
+        return this.Context.ApplicationInstance; 
     } 
     }
 
@@ -160,8 +160,8 @@ if(uid!=""){
 				rd.Close();
 				conn.Close();
 				conn.Dispose();
-					Server . Transfer ( "~/action/index.aspx?s=tishi&t=notfound" ) ; 
-					System . Web . HttpContext . Current . Response . End ( );
+					Server.Transfer("~/action/index.aspx?s=tishi&t=notfound");
+					System.Web.HttpContext.Current.Response.End();
 
 			}
 			// When Response.End has run in the not-found branch, control does not reach these
@@ -175,19 +175,19 @@ if(uid!=""){
 				//404
 				
 					Response.Status = "404 Not Found";
-					Server . Transfer ( "~/action/index.aspx?s=tishi&t=notfound" ) ; 
-					System . Web . HttpContext . Current . Response . End ( );
+					Server.Transfer("~/action/index.aspx?s=tishi&t=notfound");
+					System.Web.HttpContext.Current.Response.End();
 			}
 		}else{
-			Server . Transfer ( "/action/index.aspx?s=tishi&t=vip" ) ; 
-				System . Web . HttpContext . Current . Response . End ( );
+			Server.Transfer("/action/index.aspx?s=tishi&t=vip");
+				System.Web.HttpContext.Current.Response.End();
 				
 		}
 	}else{
 		
 					Response.Status = "404 Not Found";
-					Server . Transfer ( "~/action/index.aspx?s=tishi&t=notfound" ) ; 
-					System . Web . HttpContext . Current . Response . End ( );
+					Server.Transfer("~/action/index.aspx?s=tishi&t=notfound");
+					System.Web.HttpContext.Current.Response.End();
 	}
 }
 }
