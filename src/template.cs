@@ -39,162 +39,162 @@ public class template
         SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
 
         string text2 = "";
-        string text13 = "";
+        string pic = "";
         if (sqlDataReader.Read())
         {
             text2 = sqlDataReader["qth8_web_index"].ToString();
             if (text2 != "")
             {
-                string[] array = text2.Split(',');
+                string[] items = text2.Split(',');
                 text2 = "";
                 int i = 0;
-                while (i < array.Length - 1)
+                while (i < items.Length - 1)
                 {
-                    string[] array2 = array[i].Split('|');
-                    string text3 = "";
+                    string[] item = items[i].Split('|');
+                    string classAttr = "";
 
                     if (i == 0)
                     {
-                        text3 = " class=\"fi\"";
+                        classAttr = " class=\"fi\"";
                     }
-                    if (i == array.Length - 2)
+                    if (i == items.Length - 2)
                     {
-                        text3 = " class=\"ei\"";
+                        classAttr = " class=\"ei\"";
                     }
 
-                    text2 = text2 + "<li" + text3 + "><a href=\"" + array2[1] + "\">" + array2[0] + "</a></li>";
+                    text2 = text2 + "<li" + classAttr + "><a href=\"" + item[1] + "\">" + item[0] + "</a></li>";
                     i++;
                 }
             }
 
             text = text.Replace("${cWebIndex}", text2);
-            string text4 = Regex.Match(text, "\\$\\{cProductSort,[\\d]+\\}").ToString();
+            string productSortTag = Regex.Match(text, "\\$\\{cProductSort,[\\d]+\\}").ToString();
             
-            if (text4 != "")
+            if (productSortTag != "")
             {
                 int num = 0;
-                int.TryParse(Regex.Match(text4, "\\d+").ToString(), out num);
-                string[] array2 = sqlDataReader["zenravel_sort_2"].ToString().Split(',');
-                string text5 = "";
+                int.TryParse(Regex.Match(productSortTag, "\\d+").ToString(), out num);
+                string[] sorts = sqlDataReader["zenravel_sort_2"].ToString().Split(',');
+                string productSortList = "";
                 int i = 0;
                
-                while (i < array2.Length && (num - 1 >= i || num == 0))
+                while (i < sorts.Length && (num - 1 >= i || num == 0))
                 {
-                    string text3 = "";
-                    if (i == array2.Length - 1 || i == num - 1)
+                    string classAttr = "";
+                    if (i == sorts.Length - 1 || i == num - 1)
                     {
-                        text3 = " class=\"ei\"";
+                        classAttr = " class=\"ei\"";
                     }
                     if (i == 0)
                     {
-                        text3 = " class=\"fi\"";
+                        classAttr = " class=\"fi\"";
                     }
-                    text5 = string.Concat(text5, "<li", text3, "><a href=\"/products.aspx?s=", i + 1, "&p=1\">", array2[i], "</a></li>");
+                    productSortList = string.Concat(productSortList, "<li", classAttr, "><a href=\"/products.aspx?s=", i + 1, "&p=1\">", sorts[i], "</a></li>");
                     i++;
                 }
-                text = text.Replace(text4, text5);
+                text = text.Replace(productSortTag, productSortList);
             }
-            string text6 = Regex.Match(text, "\\$\\{cNewsSort,[\\d]+\\}").ToString();
-            if (text6 != "")
+            string newsSortTag = Regex.Match(text, "\\$\\{cNewsSort,[\\d]+\\}").ToString();
+            if (newsSortTag != "")
             {
                 int num = 0;
-                int.TryParse(Regex.Match(text6, "\\d+").ToString(), out num);
-                string[] array2 = sqlDataReader["zenravel_sort_3"].ToString().Split(',');
-                string text7 = "";
+                int.TryParse(Regex.Match(newsSortTag, "\\d+").ToString(), out num);
+                string[] sorts = sqlDataReader["zenravel_sort_3"].ToString().Split(',');
+                string newsSortList = "";
                 int i = 0;
-                while (i < array2.Length && (num - 1 >= i || num == 0))
+                while (i < sorts.Length && (num - 1 >= i || num == 0))
                 {
-                    string text3 = "";
-                    if (i == array2.Length - 1 || i == num - 1)
+                    string classAttr = "";
+                    if (i == sorts.Length - 1 || i == num - 1)
                     {
-                        text3 = " class=\"ei\"";
+                        classAttr = " class=\"ei\"";
                     }
                     if (i == 0)
                     {
-                        text3 = " class=\"fi\"";
+                        classAttr = " class=\"fi\"";
                     }
-                    text7 = string.Concat(text7, "<li", text3, "><a href=\"/news.aspx?s=", i + 1, "&p=1\">", array2[i], "</a></li>");
+                    newsSortList = string.Concat(newsSortList, "<li", classAttr, "><a href=\"/news.aspx?s=", i + 1, "&p=1\">", sorts[i], "</a></li>");
                     i++;
                 }
-                text = text.Replace(text6, text7);
+                text = text.Replace(newsSortTag, newsSortList);
             }
 
-            string text8 = Regex.Match(text, "\\$\\{cLink\\}").ToString();
-            if (text8 != "")
+            string linkTag = Regex.Match(text, "\\$\\{cLink\\}").ToString();
+            if (linkTag != "")
             {
-                string[] array2 = sqlDataReader["qth8_link"].ToString().Split(',');
-                string text9 = "";
+                string[] links = sqlDataReader["qth8_link"].ToString().Split(',');
+                string linkList = "";
                 int i = 0;
-                while (i < array2.Length - 1)
+                while (i < links.Length - 1)
                 {
-                    string text3 = "";
+                    string classAttr = "";
                     if (i == 0)
                     {
-                        text3 = " class=\"fi\"";
+                        classAttr = " class=\"fi\"";
                     }
-                    if (i == array2.Length - 2)
+                    if (i == links.Length - 2)
                     {
-                        text3 = " class=\"ei\"";
+                        classAttr = " class=\"ei\"";
                     }
-                    string[] array3 = array2[i].Split('|');
-                    text9 = string.Concat(text9, "<li", text3, "><a href=\"", array3[1], "\" target=\"_blank\">", array3[0], "</a></li>");
+                    string[] link = links[i].Split('|');
+                    linkList = string.Concat(linkList, "<li", classAttr, "><a href=\"", link[1], "\" target=\"_blank\">", link[0], "</a></li>");
                     i++;
                 }
-                text = text.Replace(text8, text9);
+                text = text.Replace(linkTag, linkList);
             }
             
-            string text10 = sqlDataReader["qth8_top_pic"].ToString();
-            string text11 = sqlDataReader["qth8_top_pic1"].ToString();
-            string text12 = sqlDataReader["qth8_bg_pic"].ToString();
-            text13 = sqlDataReader["qth8_pic"].ToString();
+            string topPic = sqlDataReader["qth8_top_pic"].ToString();
+            string topPic1 = sqlDataReader["qth8_top_pic1"].ToString();
+            string bgPic = sqlDataReader["qth8_bg_pic"].ToString();
+            pic = sqlDataReader["qth8_pic"].ToString();
 
-            if (text13 != "")
+            if (pic != "")
             {
-                text13 = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_pic"].ToString();
+                pic = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_pic"].ToString();
             }
             else
             {
-                text13 = "/template/" + sPageStyle + "/images/nopic.gif";
+                pic = "/template/" + sPageStyle + "/images/nopic.gif";
             }
 
-            if (text10 != "")
+            if (topPic != "")
             {
-                text10 = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_top_pic"].ToString();
+                topPic = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_top_pic"].ToString();
             }
             else
             {
-                text10 = "/template/" + sPageStyle + "/images/top.jpg";
+                topPic = "/template/" + sPageStyle + "/images/top.jpg";
             }
 
-            if (text11 != "")
+            if (topPic1 != "")
             {
-                text11 = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_top_pic1"].ToString();
+                topPic1 = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_top_pic1"].ToString();
             }
             else
             {
-                text11 = "/template/" + sPageStyle + "/images/top.jpg";
+                topPic1 = "/template/" + sPageStyle + "/images/top.jpg";
             }
 
-            if (text12 != "")
+            if (bgPic != "")
             {
-                text12 = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_bg_pic"].ToString();
+                bgPic = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_bg_pic"].ToString();
             }
             else
             {
-                text12 = "/template/" + sPageStyle + "/images/bg.jpg";
+                bgPic = "/template/" + sPageStyle + "/images/bg.jpg";
             }
-            text = text.Replace("${cTopPic}", text10).Replace("${cBgPic}", text12).Replace("${cTopPic1}", text11).Replace("${cPic}", text13);
-            bool flag = true;
+            text = text.Replace("${cTopPic}", topPic).Replace("${cBgPic}", bgPic).Replace("${cTopPic1}", topPic1).Replace("${cPic}", pic);
+            bool replaced = true;
             string text14;
-            while (flag)
+            while (replaced)
             {
-                flag = false;
+                replaced = false;
                 
                 text14 = Regex.Match(text, "\\$\\{cAbout,[\\d]+\\}").ToString();
 
                 if (text14 != "")
                 {
-                    flag = true;
+                    replaced = true;
                     int num = 0;
                     int.TryParse(Regex.Match(text14, "\\d+").ToString(), out num);
                     text2 = sqlDataReader["qth8_about"].ToString();
@@ -210,17 +210,17 @@ public class template
                 }
             }
             
-            flag = true;
-            while (flag)
+            replaced = true;
+            while (replaced)
             {
-                flag = false;
+                replaced = false;
               
                 if (sqlDataReader["qth8_tel"].ToString() != "")
                 {
                     text14 = Regex.Match(text, "<!--[^!]*?\\${cTel}[^!]*?-->").ToString();
                     if (text14 != "")
                     {
-                        flag = true;
+                        replaced = true;
                         text2 = text14.Replace("${cTel}", sqlDataReader["qth8_tel"].ToString()).Replace("<!--", "").Replace("-->", "");
                         text = text.Replace(text14, text2);
                     }
@@ -231,7 +231,7 @@ public class template
                     text14 = Regex.Match(text, "<!--[^!]*?\\${cPhone}[^!]*?-->").ToString();
                     if (text14 != "")
                     {
-                        flag = true;
+                        replaced = true;
                         text2 = text14.Replace("${cPhone}", sqlDataReader["qth8_phone"].ToString()).Replace("<!--", "").Replace("-->", "");
                         text = text.Replace(text14, text2);
                     }
@@ -242,7 +242,7 @@ public class template
                     text14 = Regex.Match(text, "<!--[^!]*?\\${cQq}[^!]*?-->").ToString();
                     if (text14 != "")
                     {
-                        flag = true;
+                        replaced = true;
                         text2 = text14.Replace("${cQq}", sqlDataReader["qth8_qq"].ToString()).Replace("<!--", "").Replace("-->", "");
                         text = text.Replace(text14, text2);
                     }
@@ -253,7 +253,7 @@ public class template
                     text14 = Regex.Match(text, "<!--[^!]*?\\${cAddress}[^!]*?-->").ToString();
                     if (text14 != "")
                     {
-                        flag = true;
+                        replaced = true;
                         text2 = text14.Replace("${cAddress}", sqlDataReader["qth8_address_1"].ToString()).Replace("<!--", "").Replace("-->", "");
                         text = text.Replace(text14, text2);
                     }
@@ -264,7 +264,7 @@ public class template
                     text14 = Regex.Match(text, "<!--[^!]*?\\${cEmail}[^!]*?-->").ToString();
                     if (text14 != "")
                     {
-                        flag = true;
+                        replaced = true;
                         text2 = text14.Replace("${cEmail}", sqlDataReader["qth8_Email"].ToString()).Replace("<!--", "").Replace("-->", "");
                         text = text.Replace(text14, text2);
                     }
@@ -275,7 +275,7 @@ public class template
                     text14 = Regex.Match(text, "<!--[^!]*?\\${cBusiness}[^!]*?-->").ToString();
                     if (text14 != "")
                     {
-                        flag = true;
+                        replaced = true;
                         text2 = text14.Replace("${cBusiness}", sqlDataReader["qth8_Businesshours"].ToString()).Replace("<!--", "").Replace("-->", "");
                         text = text.Replace(text14, text2);
                     }
@@ -287,51 +287,51 @@ public class template
                 text14 = Regex.Match(text, "<!--[^!]*?\\${cVideo}[^!]*?-->").ToString();
                 if (text14 != "")
                 {
-                    string text15 = sqlDataReader["qth8_video"].ToString();
-                    string text16 = text15.Substring(text15.Length - 3, 3);
+                    string video = sqlDataReader["qth8_video"].ToString();
+                    string videoExtension = video.Substring(video.Length - 3, 3);
                     
-                    if (text16 == "flv")
+                    if (videoExtension == "flv")
                     {
-                        text15 = "template/flvplayer.swf?file=" + text15 + "&autostart=true";
+                        video = "template/flvplayer.swf?file=" + video + "&autostart=true";
                     }
 
-                    text2 = text14.Replace("${cVideo}", text15).Replace("<!--", "").Replace("-->", "");
+                    text2 = text14.Replace("${cVideo}", video).Replace("<!--", "").Replace("-->", "");
                     text = text.Replace(text14, text2);
                 }
             }
 
-            string text17 = "http://www." + sqlDataReader["zenravel_user_name"].ToString() + "." + webinfo1.domain;
-            text = text.Replace("${cDomain}", text17);
+            string memberUrl = "http://www." + sqlDataReader["zenravel_user_name"].ToString() + "." + webinfo1.domain;
+            text = text.Replace("${cDomain}", memberUrl);
             text = text.Replace("${cId}", sqlDataReader["uid"].ToString());
             text = text.Replace("${cName}", sqlDataReader["qth8_name"].ToString());
             text = text.Replace("${cPoint}", sqlDataReader["point"].ToString());
-            string text18 = sqlDataReader["kfTitle"].ToString();
+            string title = sqlDataReader["kfTitle"].ToString();
             
-            if (text18 == "")
+            if (title == "")
             {
-                text18 = sqlDataReader["qth8_name"].ToString();
+                title = sqlDataReader["qth8_name"].ToString();
             }
 
-            string text19 = sqlDataReader["kfKeywords"].ToString();
-            if (text19 == "")
+            string keywords = sqlDataReader["kfKeywords"].ToString();
+            if (keywords == "")
             {
-                text19 = sqlDataReader["qth8_name"].ToString();
+                keywords = sqlDataReader["qth8_name"].ToString();
             }
 
-            string text20 = sqlDataReader["kfDescription"].ToString();
-            if (text20 == "")
+            string description = sqlDataReader["kfDescription"].ToString();
+            if (description == "")
             {
-                text20 = tools.noHtml(sqlDataReader["qth8_about"].ToString());
-                if (text20.Length > 50)
+                description = tools.noHtml(sqlDataReader["qth8_about"].ToString());
+                if (description.Length > 50)
                 {
-                    text20 = text20.Substring(0, 50);
+                    description = description.Substring(0, 50);
                 }
             }
-            string text21 = sqlDataReader["kfStat"].ToString();
-            text = text.Replace("${cStat}", text21);
-            text = text.Replace("${cTitle}", text18);
-            text = text.Replace("${cKeywords}", text19);
-            text = text.Replace("${cDescription}", text20);
+            string stat = sqlDataReader["kfStat"].ToString();
+            text = text.Replace("${cStat}", stat);
+            text = text.Replace("${cTitle}", title);
+            text = text.Replace("${cKeywords}", keywords);
+            text = text.Replace("${cDescription}", description);
             text = text.Replace("${sWebDomain}", webinfo1.tdomain);
             text = text.Replace("${sWebName}", webinfo1.name);
             text = text.Replace("${sWebStat}", webinfo1.stat);
@@ -377,15 +377,15 @@ public class template
             while (sqlDataReader.Read())
             {
                 text28 = text32;
-                text13 = "template/" + sPageStyle + "/images/nopic.gif";
+                pic = "template/" + sPageStyle + "/images/nopic.gif";
                 if (sqlDataReader["pic_path"].ToString() != "")
                 {
-                    text13 = "http://" + webinfo1.tdomain + "/" + sqlDataReader["pic_path"].ToString();
+                    pic = "http://" + webinfo1.tdomain + "/" + sqlDataReader["pic_path"].ToString();
                 }
                 text28 = text28.Replace("${pLink}", "/show.aspx?mid=" + sqlDataReader["id"].ToString());
                 text28 = text28.Replace("${pDate}", Convert.ToDateTime(sqlDataReader["ms_date"].ToString()).ToString("yyyy-MM-dd"));
                 text28 = text28.Replace("${pSort}", sqlDataReader["sort"].ToString());
-                text28 = text28.Replace("${pPic}", text13);
+                text28 = text28.Replace("${pPic}", pic);
                 text28 = text28.Replace("${pPrice}", sqlDataReader["price"].ToString());
 
                 string text33 = Regex.Match(text28, "\\$\\{pTitle,[\\d]+\\}").ToString();
@@ -447,16 +447,16 @@ public class template
             while (sqlDataReader.Read())
             {
                 text36 = text40;
-                text13 = "template/" + sPageStyle + "/images/nopic.gif";
+                pic = "template/" + sPageStyle + "/images/nopic.gif";
                 
                 if (sqlDataReader["pic_path"].ToString() != "")
                 {
-                    text13 = "http://" + webinfo1.tdomain + "/" + sqlDataReader["pic_path"].ToString();
+                    pic = "http://" + webinfo1.tdomain + "/" + sqlDataReader["pic_path"].ToString();
                 }
                 text36 = text36.Replace("${pLink}", "/show.aspx?mid=" + sqlDataReader["id"].ToString());
                 text36 = text36.Replace("${pDate}", Convert.ToDateTime(sqlDataReader["ms_date"].ToString()).ToString("yyyy-MM-dd"));
                 text36 = text36.Replace("${pSort}", sqlDataReader["sort"].ToString());
-                text36 = text36.Replace("${pPic}", text13);
+                text36 = text36.Replace("${pPic}", pic);
                 text36 = text36.Replace("${pPrice}", sqlDataReader["price"].ToString());
 
                 string text41 = Regex.Match(text36, "\\$\\{pTitle,[\\d]+\\}").ToString();
@@ -516,15 +516,15 @@ public class template
             while (sqlDataReader.Read())
             {
                 text44 = text48;
-                text13 = "template/" + sPageStyle + "/images/nopic.gif";
+                pic = "template/" + sPageStyle + "/images/nopic.gif";
                 if (sqlDataReader["pic_path"].ToString() != "")
                 {
-                    text13 = "http://" + webinfo1.tdomain + "/" + sqlDataReader["pic_path"].ToString();
+                    pic = "http://" + webinfo1.tdomain + "/" + sqlDataReader["pic_path"].ToString();
                 }
                 text44 = text44.Replace("${pLink}", "/show.aspx?mid=" + sqlDataReader["id"].ToString());
                 text44 = text44.Replace("${pDate}", Convert.ToDateTime(sqlDataReader["ms_date"].ToString()).ToString("yyyy-MM-dd"));
                 text44 = text44.Replace("${pSort}", sqlDataReader["sort"].ToString());
-                text44 = text44.Replace("${pPic}", text13);
+                text44 = text44.Replace("${pPic}", pic);
                 text44 = text44.Replace("${pPrice}", sqlDataReader["price"].ToString());
                 string text49 = Regex.Match(text44, "\\$\\{pTitle,[\\d]+\\}").ToString();
 
@@ -588,29 +588,29 @@ public class template
         SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
     
         string text2 = "";
-        string text13 = "";
+        string pic = "";
         string text14;
         if (sqlDataReader.Read())
         {
             text2 = sqlDataReader["qth8_web_index"].ToString();
             if (text2 != "")
             {
-                   string[] array = text2.Split(',');
+                   string[] items = text2.Split(',');
                 text2 = "";
                 int i = 0;
-                while (i < array.Length - 1)
+                while (i < items.Length - 1)
                 {
-                    string[] array2 = array[i].Split('|');
-                    string text3 = "";
+                    string[] item = items[i].Split('|');
+                    string classAttr = "";
                         if (i == 0)
                         {
-                            text3 = " class=\"fi\"";
+                            classAttr = " class=\"fi\"";
                         }
-                        if (i == array.Length - 2)
+                        if (i == items.Length - 2)
                         {
-                            text3 = " class=\"ei\"";
+                            classAttr = " class=\"ei\"";
                         }
-                        text2 = text2 + "<li" + text3 + "><a href=\"" + array2[1] + "\">" + array2[0] + "</a></li>";
+                        text2 = text2 + "<li" + classAttr + "><a href=\"" + item[1] + "\">" + item[0] + "</a></li>";
                         i++;
                 }
             }
@@ -624,129 +624,129 @@ public class template
             text = text.Replace("feedback.aspx", "wap/feedback.aspx");
             text = text.Replace("index.aspx", "wap/index.aspx");
             text = text.Replace("${WebPc}", "index.aspx?pc");
-            string text4 = Regex.Match(text, "\\$\\{cProductSort,[\\d]+\\}").ToString();
-           if (text4 != "")
+            string productSortTag = Regex.Match(text, "\\$\\{cProductSort,[\\d]+\\}").ToString();
+           if (productSortTag != "")
            {
                int num = 0;
-               int.TryParse(Regex.Match(text4, "\\d+").ToString(), out num);
-               string[] array2 = sqlDataReader["zenravel_sort_2"].ToString().Split(',');
-               string text5 = "";
+               int.TryParse(Regex.Match(productSortTag, "\\d+").ToString(), out num);
+               string[] sorts = sqlDataReader["zenravel_sort_2"].ToString().Split(',');
+               string productSortList = "";
                int i = 0;
-               while (i < array2.Length && (num - 1 >= i || num == 0))
+               while (i < sorts.Length && (num - 1 >= i || num == 0))
                {
-                   string text3 = "";
-                    if (i == array2.Length - 1 || i == num - 1)
+                   string classAttr = "";
+                    if (i == sorts.Length - 1 || i == num - 1)
                     {
-                        text3 = " class=\"ei\"";
+                        classAttr = " class=\"ei\"";
                     }
                     if (i == 0)
                     {
-                        text3 = " class=\"fi\"";
+                        classAttr = " class=\"fi\"";
                     }
-                    text5 = string.Concat(text5, "<li", text3, "><a href=\"/wap/products.aspx?s=", i + 1, "&p=1\">", array2[i], "</a></li>");
+                    productSortList = string.Concat(productSortList, "<li", classAttr, "><a href=\"/wap/products.aspx?s=", i + 1, "&p=1\">", sorts[i], "</a></li>");
                     i++;
                }
-               text = text.Replace(text4, text5);
+               text = text.Replace(productSortTag, productSortList);
            }
-           string text6 = Regex.Match(text, "\\$\\{cNewsSort,[\\d]+\\}").ToString();
-           if (text6 != "")
+           string newsSortTag = Regex.Match(text, "\\$\\{cNewsSort,[\\d]+\\}").ToString();
+           if (newsSortTag != "")
            {
                int num = 0;
-               int.TryParse(Regex.Match(text6, "\\d+").ToString(), out num);
-               string[] array2 = sqlDataReader["zenravel_sort_3"].ToString().Split(',');
-               string text7 = "";
+               int.TryParse(Regex.Match(newsSortTag, "\\d+").ToString(), out num);
+               string[] sorts = sqlDataReader["zenravel_sort_3"].ToString().Split(',');
+               string newsSortList = "";
                int i = 0;
-               while (i < array2.Length && (num - 1 >= i || num == 0))
+               while (i < sorts.Length && (num - 1 >= i || num == 0))
                {
-                   string text3 = "";
-                    if (i == array2.Length - 1 || i == num - 1)
+                   string classAttr = "";
+                    if (i == sorts.Length - 1 || i == num - 1)
                     {
-                        text3 = " class=\"ei\"";
+                        classAttr = " class=\"ei\"";
                     }
                     if (i == 0)
                     {
-                        text3 = " class=\"fi\"";
+                        classAttr = " class=\"fi\"";
                     }
-                    text7 = string.Concat(text7, "<li", text3, "><a href=\"/wap/news.aspx?s=", i + 1, "&p=1\">", array2[i], "</a></li>");
+                    newsSortList = string.Concat(newsSortList, "<li", classAttr, "><a href=\"/wap/news.aspx?s=", i + 1, "&p=1\">", sorts[i], "</a></li>");
                     i++;
                }
-               text = text.Replace(text6, text7);
+               text = text.Replace(newsSortTag, newsSortList);
            }
 
-           string text8 = Regex.Match(text, "\\$\\{cLink\\}").ToString();
-           if (text8 != "")
+           string linkTag = Regex.Match(text, "\\$\\{cLink\\}").ToString();
+           if (linkTag != "")
            {
-               string[] array2 = sqlDataReader["qth8_link"].ToString().Split(',');
-               string text9 = "";
+               string[] links = sqlDataReader["qth8_link"].ToString().Split(',');
+               string linkList = "";
                int i = 0;
-               while (i < array2.Length - 1)
+               while (i < links.Length - 1)
                {
-                   string text3 = "";
+                   string classAttr = "";
                     if (i == 0)
                     {
-                        text3 = " class=\"fi\"";
+                        classAttr = " class=\"fi\"";
                     }
-                    if (i == array2.Length - 2)
+                    if (i == links.Length - 2)
                     {
-                        text3 = " class=\"ei\"";
+                        classAttr = " class=\"ei\"";
                     }
-                    string[] array3 = array2[i].Split('|');
-                    text9 = string.Concat(text9, "<li", text3, "><a href=\"", array3[1], "\" target=\"_blank\">", array3[0], "</a></li>");
+                    string[] link = links[i].Split('|');
+                    linkList = string.Concat(linkList, "<li", classAttr, "><a href=\"", link[1], "\" target=\"_blank\">", link[0], "</a></li>");
                     i++;
                }
-               text = text.Replace(text8, text9);
+               text = text.Replace(linkTag, linkList);
            }
 
-           string text10 = sqlDataReader["qth8_top_pic"].ToString();
-           string text11 = sqlDataReader["qth8_top_pic1"].ToString();
-           string text12 = sqlDataReader["qth8_bg_pic"].ToString();
-           text13 = sqlDataReader["qth8_pic"].ToString();
-           if (text13 != "")
+           string topPic = sqlDataReader["qth8_top_pic"].ToString();
+           string topPic1 = sqlDataReader["qth8_top_pic1"].ToString();
+           string bgPic = sqlDataReader["qth8_bg_pic"].ToString();
+           pic = sqlDataReader["qth8_pic"].ToString();
+           if (pic != "")
            {
-               text13 = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_pic"].ToString();
+               pic = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_pic"].ToString();
            }
            else
            {
-               text13 = "/template/wap/" + sPageStyle + "/images/nopic.gif";
+               pic = "/template/wap/" + sPageStyle + "/images/nopic.gif";
            }
 
-           if (text10 != "")
+           if (topPic != "")
            {
-               text10 = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_top_pic"].ToString();
+               topPic = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_top_pic"].ToString();
            }
            else
            {
-               text10 = "/template/wap/" + sPageStyle + "/images/top.jpg";
+               topPic = "/template/wap/" + sPageStyle + "/images/top.jpg";
            }
 
-           if (text11 != "")
+           if (topPic1 != "")
            {
-               text11 = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_top_pic1"].ToString();
+               topPic1 = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_top_pic1"].ToString();
            }
            else
            {
-               text11 = "/template/wap/" + sPageStyle + "/images/top.jpg";
+               topPic1 = "/template/wap/" + sPageStyle + "/images/top.jpg";
            }
 
-           if (text12 != "")
+           if (bgPic != "")
            {
-               text12 = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_bg_pic"].ToString();
+               bgPic = "http://www." + webinfo1.domain + "/" + sqlDataReader["qth8_bg_pic"].ToString();
            }
            else
            {
-               text12 = "/template/wap/" + sPageStyle + "/images/bg.jpg";
+               bgPic = "/template/wap/" + sPageStyle + "/images/bg.jpg";
            }
            
-           text = text.Replace("${cTopPic}", text10).Replace("${cBgPic}", text12).Replace("${cTopPic1}", text11).Replace("${cPic}", text13);
+           text = text.Replace("${cTopPic}", topPic).Replace("${cBgPic}", bgPic).Replace("${cTopPic1}", topPic1).Replace("${cPic}", pic);
           
-            bool flag = true;
-            while (flag)
+            bool replaced = true;
+            while (replaced)
             {
-                flag = false;
+                replaced = false;
                 text14 = Regex.Match(text, "\\$\\{cAbout,[\\d]+\\}").ToString();
                 if (text14 != "")
                 {
-                    flag = true;
+                    replaced = true;
                     int num = 0;
                     int.TryParse(Regex.Match(text14, "\\d+").ToString(), out num);
                     text2 = sqlDataReader["qth8_about"].ToString();
@@ -761,18 +761,18 @@ public class template
                     text = text.Replace(text14, text2);
                 }
             }
-            if (!flag)
+            if (!replaced)
             {
-                flag = true;
-                while (flag)
+                replaced = true;
+                while (replaced)
                 {
-                    flag = false;
+                    replaced = false;
                     if (sqlDataReader["qth8_tel"].ToString() != "")
                     {
                         text14 = Regex.Match(text, "<!--[^!]*?\\${cTel}[^!]*?-->").ToString();
                         if (text14 != "")
                         {
-                            flag = true;
+                            replaced = true;
                             text2 = text14.Replace("${cTel}", sqlDataReader["qth8_tel"].ToString()).Replace("<!--", "").Replace("-->", "");
                             text = text.Replace(text14, text2);
                         }
@@ -782,7 +782,7 @@ public class template
                         text14 = Regex.Match(text, "<!--[^!]*?\\${cPhone}[^!]*?-->").ToString();
                         if (text14 != "")
                         {
-                            flag = true;
+                            replaced = true;
                             text2 = text14.Replace("${cPhone}", sqlDataReader["qth8_phone"].ToString()).Replace("<!--", "").Replace("-->", "");
                             text = text.Replace(text14, text2);
                         }
@@ -792,7 +792,7 @@ public class template
                         text14 = Regex.Match(text, "<!--[^!]*?\\${cQq}[^!]*?-->").ToString();
                         if (text14 != "")
                         {
-                            flag = true;
+                            replaced = true;
                             text2 = text14.Replace("${cQq}", sqlDataReader["qth8_qq"].ToString()).Replace("<!--", "").Replace("-->", "");
                             text = text.Replace(text14, text2);
                         }
@@ -802,7 +802,7 @@ public class template
                         text14 = Regex.Match(text, "<!--[^!]*?\\${cAddress}[^!]*?-->").ToString();
                         if (text14 != "")
                         {
-                            flag = true;
+                            replaced = true;
                             text2 = text14.Replace("${cAddress}", sqlDataReader["qth8_address_1"].ToString()).Replace("<!--", "").Replace("-->", "");
                             text = text.Replace(text14, text2);
                         }
@@ -812,7 +812,7 @@ public class template
                         text14 = Regex.Match(text, "<!--[^!]*?\\${cEmail}[^!]*?-->").ToString();
                         if (text14 != "")
                         {
-                            flag = true;
+                            replaced = true;
                             text2 = text14.Replace("${cEmail}", sqlDataReader["qth8_Email"].ToString()).Replace("<!--", "").Replace("-->", "");
                             text = text.Replace(text14, text2);
                         }
@@ -822,7 +822,7 @@ public class template
                         text14 = Regex.Match(text, "<!--[^!]*?\\${cBusiness}[^!]*?-->").ToString();
                         if (text14 != "")
                         {
-                            flag = true;
+                            replaced = true;
                             text2 = text14.Replace("${cBusiness}", sqlDataReader["qth8_Businesshours"].ToString()).Replace("<!--", "").Replace("-->", "");
                             text = text.Replace(text14, text2);
                         }
@@ -834,47 +834,47 @@ public class template
                 text14 = Regex.Match(text, "<!--[^!]*?\\${cVideo}[^!]*?-->").ToString();
                 if (text14 != "")
                 {
-                    string text15 = sqlDataReader["qth8_video"].ToString();
-                    string text16 = text15.Substring(text15.Length - 3, 3);
-                    if (text16 == "flv")
+                    string video = sqlDataReader["qth8_video"].ToString();
+                    string videoExtension = video.Substring(video.Length - 3, 3);
+                    if (videoExtension == "flv")
                     {
-                        text15 = "template/flvplayer.swf?file=" + text15 + "&autostart=true";
+                        video = "template/flvplayer.swf?file=" + video + "&autostart=true";
                     }
-                    text2 = text14.Replace("${cVideo}", text15).Replace("<!--", "").Replace("-->", "");
+                    text2 = text14.Replace("${cVideo}", video).Replace("<!--", "").Replace("-->", "");
                     text = text.Replace(text14, text2);
                 }
             }
-            string text17 = "http://www." + sqlDataReader["zenravel_user_name"].ToString() + "." + webinfo1.domain;
-            text = text.Replace("${cDomain}", text17);
+            string memberUrl = "http://www." + sqlDataReader["zenravel_user_name"].ToString() + "." + webinfo1.domain;
+            text = text.Replace("${cDomain}", memberUrl);
             text = text.Replace("${cId}", sqlDataReader["uid"].ToString());
             text = text.Replace("${cName}", sqlDataReader["qth8_name"].ToString());
             text = text.Replace("${cPoint}", sqlDataReader["point"].ToString());
-            string text18 = sqlDataReader["kfTitle"].ToString();
-            if (text18 == "")
+            string title = sqlDataReader["kfTitle"].ToString();
+            if (title == "")
             {
-                text18 = sqlDataReader["qth8_name"].ToString();
+                title = sqlDataReader["qth8_name"].ToString();
             }
-            string text19 = sqlDataReader["kfKeywords"].ToString();
-            if (text19 == "")
+            string keywords = sqlDataReader["kfKeywords"].ToString();
+            if (keywords == "")
             {
-                text19 = sqlDataReader["qth8_name"].ToString();
+                keywords = sqlDataReader["qth8_name"].ToString();
             }
-            string text20 = sqlDataReader["kfDescription"].ToString();
+            string description = sqlDataReader["kfDescription"].ToString();
          
-            if (text20 == "")
+            if (description == "")
             {
-                text20 = tools.noHtml(sqlDataReader["qth8_about"].ToString());
-                if (text20.Length > 50)
+                description = tools.noHtml(sqlDataReader["qth8_about"].ToString());
+                if (description.Length > 50)
                 {
-                    text20 = text20.Substring(0, 50);
+                    description = description.Substring(0, 50);
                 }
             }
 
-            string text21 = sqlDataReader["kfStat"].ToString();
-            text = text.Replace("${cStat}", text21);
-            text = text.Replace("${cTitle}", text18);
-            text = text.Replace("${cKeywords}", text19);
-            text = text.Replace("${cDescription}", text20);
+            string stat = sqlDataReader["kfStat"].ToString();
+            text = text.Replace("${cStat}", stat);
+            text = text.Replace("${cTitle}", title);
+            text = text.Replace("${cKeywords}", keywords);
+            text = text.Replace("${cDescription}", description);
             text = text.Replace("${sWebDomain}", webinfo1.tdomain);
             text = text.Replace("${sWebName}", webinfo1.name);
             text = text.Replace("${sWebStat}", webinfo1.stat);
@@ -924,15 +924,15 @@ public class template
             while (sqlDataReader.Read())
             {
                 text27 = text31;
-                text13 = "/template/wap/" + sPageStyle + "/images/nopic.gif";
+                pic = "/template/wap/" + sPageStyle + "/images/nopic.gif";
                 if (sqlDataReader["pic_path"].ToString() != "")
                 {
-                    text13 = "http://" + webinfo1.tdomain + "/" + sqlDataReader["pic_path"].ToString();
+                    pic = "http://" + webinfo1.tdomain + "/" + sqlDataReader["pic_path"].ToString();
                 }
                 text27 = text27.Replace("${pLink}", "/wap/show.aspx?mid=" + sqlDataReader["id"].ToString());
                 text27 = text27.Replace("${pDate}", Convert.ToDateTime(sqlDataReader["ms_date"].ToString()).ToString("yyyy-MM-dd"));
                 text27 = text27.Replace("${pSort}", sqlDataReader["sort"].ToString());
-                text27 = text27.Replace("${pPic}", text13);
+                text27 = text27.Replace("${pPic}", pic);
                 text27 = text27.Replace("${pPrice}", sqlDataReader["price"].ToString());
                 string text32 = Regex.Match(text27, "\\$\\{pTitle,[\\d]+\\}").ToString();
           
@@ -991,16 +991,16 @@ public class template
             while (sqlDataReader.Read())
             {
                 text35 = text39;
-                text13 = "/template/wap/" + sPageStyle + "/images/nopic.gif";
+                pic = "/template/wap/" + sPageStyle + "/images/nopic.gif";
                 
                 if (sqlDataReader["pic_path"].ToString() != "")
                 {
-                    text13 = "http://" + webinfo1.tdomain + "/" + sqlDataReader["pic_path"].ToString();
+                    pic = "http://" + webinfo1.tdomain + "/" + sqlDataReader["pic_path"].ToString();
                 }
                 text35 = text35.Replace("${pLink}", "/wap/show.aspx?mid=" + sqlDataReader["id"].ToString());
                 text35 = text35.Replace("${pDate}", Convert.ToDateTime(sqlDataReader["ms_date"].ToString()).ToString("yyyy-MM-dd"));
                 text35 = text35.Replace("${pSort}", sqlDataReader["sort"].ToString());
-                text35 = text35.Replace("${pPic}", text13);
+                text35 = text35.Replace("${pPic}", pic);
                 text35 = text35.Replace("${pPrice}", sqlDataReader["price"].ToString());
                 string text40 = Regex.Match(text35, "\\$\\{pTitle,[\\d]+\\}").ToString();
 
@@ -1061,15 +1061,15 @@ public class template
             while (sqlDataReader.Read())
             {
                 text43 = text47;
-                text13 = "/template/wap/" + sPageStyle + "/images/nopic.gif";
+                pic = "/template/wap/" + sPageStyle + "/images/nopic.gif";
                 if (sqlDataReader["pic_path"].ToString() != "")
                 {
-                    text13 = "http://" + webinfo1.tdomain + "/" + sqlDataReader["pic_path"].ToString();
+                    pic = "http://" + webinfo1.tdomain + "/" + sqlDataReader["pic_path"].ToString();
                 }
                 text43 = text43.Replace("${pLink}", "/wap/show.aspx?mid=" + sqlDataReader["id"].ToString());
                 text43 = text43.Replace("${pDate}", Convert.ToDateTime(sqlDataReader["ms_date"].ToString()).ToString("yyyy-MM-dd"));
                 text43 = text43.Replace("${pSort}", sqlDataReader["sort"].ToString());
-                text43 = text43.Replace("${pPic}", text13);
+                text43 = text43.Replace("${pPic}", pic);
                 text43 = text43.Replace("${pPrice}", sqlDataReader["price"].ToString());
                 string text48 = Regex.Match(text43, "\\$\\{pTitle,[\\d]+\\}").ToString();
 
