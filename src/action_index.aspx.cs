@@ -27,11 +27,11 @@ public partial class action_index : System.Web.UI.Page
             string str_t = tools.requestDate("t", 1);
             if (str_t.ToLower() == "vip")
             {
-                webinfo UrlOpe = new webinfo();
+                webinfo siteInfo = new webinfo();
                 string strhtml = "";
                 // The notice is fetched over HTTP from the main domain rather than read from disk,
                 // so the host must be reachable from the server itself.
-                System.Net.HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://" + UrlOpe.tdomain + "/tishi/Vip.html");
+                System.Net.HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://" + siteInfo.tdomain + "/tishi/Vip.html");
                 request.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2;)";
                 request.Credentials = CredentialCache.DefaultCredentials;
                 try
@@ -53,11 +53,11 @@ public partial class action_index : System.Web.UI.Page
             }
             if (str_t.ToLower() == "notfound")
             {
-                webinfo UrlOpe = new webinfo();
+                webinfo siteInfo = new webinfo();
                 string strhtml = "";
                 // Callers set a 404 status before transferring here, so this request runs while
                 // that status is already set.
-                System.Net.HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://" + UrlOpe.tdomain + "/tishi/NotFound.html");
+                System.Net.HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://" + siteInfo.tdomain + "/tishi/NotFound.html");
                 request.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2;)";
                 request.Credentials = CredentialCache.DefaultCredentials;
                 try
@@ -112,21 +112,21 @@ public partial class action_index : System.Web.UI.Page
                     isInset = false;
                     strMsg = "内容请保持400字以内！";
                 }
-                webinfo UrlOpe = new webinfo();
+                webinfo siteInfo = new webinfo();
                 // The captcha is checked only when s13 is "1".
-                if (UrlOpe.s13=="1")
+                if (siteInfo.s13=="1")
                 {
                     string valSessionValidate = "";
                     DateTime dtime = DateTime.Now;
                     // Cookie names rotate every ten minutes. For example, at minute 37 the slots
                     // are 3 and 4, so a cookie issued under either name is accepted.
                     int thisM = dtime.Minute / 10;
-                    string valValidateMode = tools.md5(UrlOpe.dynamicform + thisM.ToString(), 16).Substring(0, 8);
+                    string valValidateMode = tools.md5(siteInfo.dynamicform + thisM.ToString(), 16).Substring(0, 8);
                     dtime = DateTime.Now;
                     // At minute 50 or later this gives 6, a slot that the current-slot check never
                     // produces.
                     thisM = (dtime.Minute / 10) + 1;
-                    string valValidateMode1 = tools.md5(UrlOpe.dynamicform + thisM.ToString(), 16).Substring(0, 8);
+                    string valValidateMode1 = tools.md5(siteInfo.dynamicform + thisM.ToString(), 16).Substring(0, 8);
                     if (Request.Cookies[valValidateMode] != null)
                     {
                         valSessionValidate = Server.UrlDecode(Request.Cookies[valValidateMode].Value).ToUpper();
@@ -145,7 +145,7 @@ public partial class action_index : System.Web.UI.Page
                     // The cookie holds the 16-character md5 of dynamicform and the code in capitals,
                     // so a visitor cannot choose a cookie that matches an answer of their own. An
                     // empty stored value is always rejected.
-                    if (tools.md5(UrlOpe.dynamicform + validate, 16).ToUpper() != valSessionValidate || valSessionValidate == "")
+                    if (tools.md5(siteInfo.dynamicform + validate, 16).ToUpper() != valSessionValidate || valSessionValidate == "")
                     {
                         isInset = false;
                         strMsg = "验证码错误";
@@ -154,7 +154,7 @@ public partial class action_index : System.Web.UI.Page
                 if (isInset)
                 {
                     //自定义过滤字符
-                    string word = UrlOpe.word;
+                    string word = siteInfo.word;
                     if (word != "")
                     {
                         string[] wordlist = word.Split(',');

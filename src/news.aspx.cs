@@ -67,7 +67,7 @@ public partial class wap_news : System.Web.UI.Page
                     string w = Regex.Match(htmlstr, "<!--[^!]*?\\${cNewsList,\\d+}[^!]*?-->").ToString();
                     if (w != "")
                     {
-                        webinfo UrlOpe = new webinfo();
+                        webinfo siteInfo = new webinfo();
                         SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connStr"].ToString());
                         conn.Open();
                         int pagerecordcount = 0;
@@ -138,7 +138,7 @@ public partial class wap_news : System.Web.UI.Page
                             string trlist = "/template/wap/" + stype + "/images/nopic.gif";
                             if (sdr["pic_path"].ToString() != "")
                             {
-                                trlist = "http://" + UrlOpe.tdomain + "/" + sdr["pic_path"].ToString();
+                                trlist = "http://" + siteInfo.tdomain + "/" + sdr["pic_path"].ToString();
                             }
                             instr = instr.Replace("${pLink}", "/wap/show.aspx?mid=" + sdr["id"].ToString());
                             instr = instr.Replace("${pDate}", System.Convert.ToDateTime(sdr["ms_date"].ToString()).ToString("yyyy-MM-dd"));

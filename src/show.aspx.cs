@@ -49,7 +49,7 @@ public partial class wap_show : System.Web.UI.Page
                         SqlDataReader sdr = cmd.ExecuteReader();
                         if (sdr.Read())
                         {
-                            webinfo UrlOpe = new webinfo();
+                            webinfo siteInfo = new webinfo();
                             string tmpstr = "";
                             if (sdr["pic_path"].ToString() != "")
                             {
@@ -58,7 +58,7 @@ public partial class wap_show : System.Web.UI.Page
                                 tmpstr = Regex.Match(str, "<!--[^!]*?\\${pPic1}[^!]*?-->").ToString();
                                 if (tmpstr != "")
                                 {
-                                    string tmpstr1 = tmpstr.Replace("${pPic1}", "http://" + UrlOpe.tdomain + "/" + sdr["pic_path"].ToString()).Replace("<!--", "").Replace("-->", "");
+                                    string tmpstr1 = tmpstr.Replace("${pPic1}", "http://" + siteInfo.tdomain + "/" + sdr["pic_path"].ToString()).Replace("<!--", "").Replace("-->", "");
                                     str = str.Replace(tmpstr, tmpstr1);
                                 }
                             }
@@ -67,7 +67,7 @@ public partial class wap_show : System.Web.UI.Page
                                 tmpstr = Regex.Match(str, "<!--[^!]*?\\${pPic2}[^!]*?-->").ToString();
                                 if (tmpstr != "")
                                 {
-                                    string tmpstr1 = tmpstr.Replace("${pPic2}", "http://" + UrlOpe.tdomain + "/" + sdr["pic_path1"].ToString()).Replace("<!--", "").Replace("-->", "");
+                                    string tmpstr1 = tmpstr.Replace("${pPic2}", "http://" + siteInfo.tdomain + "/" + sdr["pic_path1"].ToString()).Replace("<!--", "").Replace("-->", "");
                                     str = str.Replace(tmpstr, tmpstr1);
                                 }
                             }
@@ -76,7 +76,7 @@ public partial class wap_show : System.Web.UI.Page
                                 tmpstr = Regex.Match(str, "<!--[^!]*?\\${pPic3}[^!]*?-->").ToString();
                                 if (tmpstr != "")
                                 {
-                                    string tmpstr1 = tmpstr.Replace("${pPic3}", "http://" + UrlOpe.tdomain + "/" + sdr["pic_path2"].ToString()).Replace("<!--", "").Replace("-->", "");
+                                    string tmpstr1 = tmpstr.Replace("${pPic3}", "http://" + siteInfo.tdomain + "/" + sdr["pic_path2"].ToString()).Replace("<!--", "").Replace("-->", "");
                                     str = str.Replace(tmpstr, tmpstr1);
                                 }
                             }
@@ -85,7 +85,7 @@ public partial class wap_show : System.Web.UI.Page
                                 tmpstr = Regex.Match(str, "<!--[^!]*?\\${pPic4}[^!]*?-->").ToString();
                                 if (tmpstr != "")
                                 {
-                                    string tmpstr1 = tmpstr.Replace("${pPic4}", "http://" + UrlOpe.tdomain + "/" + sdr["pic_path3"].ToString()).Replace("<!--", "").Replace("-->", "");
+                                    string tmpstr1 = tmpstr.Replace("${pPic4}", "http://" + siteInfo.tdomain + "/" + sdr["pic_path3"].ToString()).Replace("<!--", "").Replace("-->", "");
                                     str = str.Replace(tmpstr, tmpstr1);
                                 }
                             }
@@ -127,7 +127,7 @@ public partial class wap_show : System.Web.UI.Page
                                 string tmpstr1 = sdr["content"].ToString();
                                 // Relative upload paths in the content are rewritten to the main
                                 // domain, because the mobile host does not serve them.
-                                tmpstr1 = tmpstr1.Replace("src=\"/upload/", "src=\"http://" + UrlOpe.tdomain + "/upload/");
+                                tmpstr1 = tmpstr1.Replace("src=\"/upload/", "src=\"http://" + siteInfo.tdomain + "/upload/");
                                 if (tmpint != 0)
                                 {
                                     if (tmpstr1.Length > tmpint)
