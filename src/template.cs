@@ -367,8 +367,7 @@ public class template
             int num = 0;
             int.TryParse(Regex.Match(Regex.Match(text27, "{cHot,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text28 = text27.Replace("<!--", "").Replace("-->", "").Replace("${cHot," + num.ToString() + "}", "");
-            string text29 = " and sort2=1";
-            string text30 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid" + text29 + " order by num desc";
+            string text30 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid and sort2=1 order by num desc";
             sqlCommand = new SqlCommand(text30, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();
@@ -436,8 +435,7 @@ public class template
             int num = 0;
             int.TryParse(Regex.Match(Regex.Match(text35, "{cNews,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text36 = text35.Replace("<!--", "").Replace("-->", "").Replace("${cNews," + num.ToString() + "}", "");
-            string text37 = " and messsort=2 and sort2=0";
-            string text38 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid" + text37 + " order by num desc";
+            string text38 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid and messsort=2 and sort2=0 order by num desc";
             sqlCommand = new SqlCommand(text38, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();
@@ -506,8 +504,7 @@ public class template
             int num = 0;
             int.TryParse(Regex.Match(Regex.Match(text43, "{cProducts,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text44 = text43.Replace("<!--", "").Replace("-->", "").Replace("${cProducts," + num.ToString() + "}", "");
-            string text45 = " and messsort=1 and sort2=0";
-            string text46 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid" + text45 + " order by num desc";
+            string text46 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid and messsort=1 and sort2=0 order by num desc";
             sqlCommand = new SqlCommand(text46, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();
@@ -914,8 +911,7 @@ public class template
             int num = 0;
             int.TryParse(Regex.Match(Regex.Match(text26, "{cHot,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text27 = text26.Replace("<!--", "").Replace("-->", "").Replace("${cHot," + num.ToString() + "}", "");
-            string text28 = " and sort2=1";
-            string text29 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid" + text28 + " order by num desc";
+            string text29 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid and sort2=1 order by num desc";
             sqlCommand = new SqlCommand(text29, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();
@@ -980,8 +976,7 @@ public class template
             int num = 0;
             int.TryParse(Regex.Match(Regex.Match(text34, "{cNews,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text35 = text34.Replace("<!--", "").Replace("-->", "").Replace("${cNews," + num.ToString() + "}", "");
-            string text36 = " and messsort=2 and sort2=0";
-            string text37 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid" + text36 + " order by num desc";
+            string text37 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid and messsort=2 and sort2=0 order by num desc";
             sqlCommand = new SqlCommand(text37, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();
@@ -1050,8 +1045,7 @@ public class template
             int num = 0;
             int.TryParse(Regex.Match(Regex.Match(text42, "{cProducts,\\d+}").ToString(), "\\d+").ToString(), out num);
             string text43 = text42.Replace("<!--", "").Replace("-->", "").Replace("${cProducts," + num.ToString() + "}", "");
-            string text44 = " and messsort=1 and sort2=0";
-            string text45 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid" + text44 + " order by num desc";
+            string text45 = "select top " + num.ToString() + " * from zenravel_commodity where uid=@uid and messsort=1 and sort2=0 order by num desc";
             sqlCommand = new SqlCommand(text45, sqlConnection);
             sqlCommand.Parameters.AddWithValue("@uid", sUid);
             sqlDataReader = sqlCommand.ExecuteReader();   
